@@ -19,15 +19,15 @@ namespace Lanbenia
             // Created first because the functions object is handed this instance.
             bootloaderFunctions = new BootloaderFunctionsEthernet(this);
 
-            mOdAccess = AddModule(new OdAccessDummy());
-            mHardware = AddModule(new HardwareEthernet());
+            mOdAccess = (OdAccess)AddModule(new OdAccessDummy());
+            mHardware = (Hardware)AddModule(new HardwareEthernet());
 
             // A one-layer stack on Ethernet hardware; layer 0 is the internal layer that
             // SkipInnerLayerForKeychange later bypasses.
             Stack myStack = new Stack(1, mHardware);
             myStack.AddLayer(new LayerLanbeniaIntern(0), 0);
 
-            mStack = AddModule(myStack);
+            mStack = (Stack)AddModule(myStack);
         }
 
         /// <summary>

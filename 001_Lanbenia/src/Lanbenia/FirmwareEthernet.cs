@@ -10,7 +10,7 @@ namespace Lanbenia
 	{
         public FirmwareEthernet() : base()
         {
-            mOdAccess = AddModule(new OdAccessRest());
+            mOdAccess = (OdAccess)AddModule(new OdAccessRest());
         }
 
 		protected override void SetConfiguration(ConfigurationValues config)

@@ -13,7 +13,7 @@ namespace Lanbenia
 
         public FirmwareFilesystem() : base()
         {
-            mOdAccess = AddModule(new OdAccessMassStorage());
+            mOdAccess = (OdAccess)AddModule(new OdAccessMassStorage());
         }
 
 		protected override void SetConfiguration(ConfigurationValues config)

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Text;
-using vcinet4;
 using System.Reflection;
 
 namespace Lanbenia

@@ -142,6 +142,7 @@ namespace Lanbenia
             UnhandledException,
             CanOpenStackError,
             ReadAWriteOnlyObject,
+            DeviceIsBusy,
         };
     }
 }

@@ -71,7 +71,7 @@ namespace NanoDll
                 baudrate = 9600;
 
             //bootloader
-            nano.CreateBootloader(BootloaderBus.SPI);
+            nano.CreateBootloader(BootloaderBus.Com2Spi);
             // Starts from the defaults reported after CreateBootloader and replaces only the named
             // parameters. Every other parameter keeps its default value.
             Lanbenia.ConfigurationValues configBootloader = new Lanbenia.ConfigurationValues();
@@ -92,7 +92,7 @@ namespace NanoDll
         private void InitSpiFirmware(string comPort, int baudrate)
         {
             //Firmware
-            nano.CreateFirmware(FirmwareBus.SPI);
+            nano.CreateFirmware(FirmwareBus.Com2Spi);
             // Same pattern as the bootloader: defaults first, then only the port and baud rate are
             // replaced.
             Lanbenia.ConfigurationValues configFirmware = new Lanbenia.ConfigurationValues();
@@ -110,7 +110,7 @@ namespace NanoDll
         public void InitEthernetBootloader(string macAddress, int adapterIndex, string ipAddress)
         {
             //bootloader
-            nano.CreateBootloader(BootloaderBus.ETHERNET);
+            nano.CreateBootloader(BootloaderBus.Ethernet);
             Lanbenia.ConfigurationValues configBootloader = new Lanbenia.ConfigurationValues();
             configBootloader.AddDefaultValues(new Lanbenia.ConfigurationTypes(nano.GetBootloaderConfiguration()));
             configBootloader.ReplaceAllParameters("macAddress", macAddress);
@@ -124,7 +124,7 @@ namespace NanoDll
         private void InitEthernetFirmware(string ipAddress)
         {
             //Firmware
-            nano.CreateFirmware(FirmwareBus.ETHERNET);
+            nano.CreateFirmware(FirmwareBus.Ethernet);
             Lanbenia.ConfigurationValues configFirmware = new Lanbenia.ConfigurationValues();
             configFirmware.AddDefaultValues(new Lanbenia.ConfigurationTypes(nano.GetFirmwareConfiguration()));
             // Commas become dots, so an address entered with commas as separators is passed on in
@@ -140,7 +140,7 @@ namespace NanoDll
         public void InitUsbBootloader(char driveLetter)
         {
             //bootloader
-            nano.CreateBootloader(BootloaderBus.USB);
+            nano.CreateBootloader(BootloaderBus.FileSystem);
 
             Lanbenia.ConfigurationValues configBootloader = new Lanbenia.ConfigurationValues();
             configBootloader.AddDefaultValues(new Lanbenia.ConfigurationTypes(nano.GetBootloaderConfiguration()));
@@ -157,7 +157,7 @@ namespace NanoDll
         private void InitUsbFirmware(char driveLetter)
         {
             //Firmware
-            nano.CreateFirmware(FirmwareBus.USB);
+            nano.CreateFirmware(FirmwareBus.FileSystem);
             Lanbenia.ConfigurationValues configFirmware = new Lanbenia.ConfigurationValues();
             configFirmware.AddDefaultValues(new Lanbenia.ConfigurationTypes(nano.GetFirmwareConfiguration()));
             configFirmware.ReplaceAllParameters("usbPort", driveLetter.ToString());
@@ -176,7 +176,7 @@ namespace NanoDll
                 adapterSerial = "";
 
             //bootloader
-            nano.CreateBootloader(BootloaderBus.CAN_OPEN);
+            nano.CreateBootloader(BootloaderBus.CanIxxat);
             Lanbenia.ConfigurationValues configBootloader = new Lanbenia.ConfigurationValues();
             configBootloader.AddDefaultValues(new Lanbenia.ConfigurationTypes(nano.GetBootloaderConfiguration()));
             // The bitrate argument is stored under the parameter name "baudrate".
@@ -196,7 +196,7 @@ namespace NanoDll
         private void InitCanFirmware(uint bitrate, uint nodeId, uint maximalSendingAttemptsOdAccess, string adapterSerial)
         {
             //Firmware
-            nano.CreateFirmware(FirmwareBus.CAN_OPEN);
+            nano.CreateFirmware(FirmwareBus.CanIxxat);
             Lanbenia.ConfigurationValues configFirmware = new Lanbenia.ConfigurationValues();
             configFirmware.AddDefaultValues(new Lanbenia.ConfigurationTypes(nano.GetFirmwareConfiguration()));
             configFirmware.ReplaceAllParameters("maximalSendingAttemptsOdAccess", maximalSendingAttemptsOdAccess.ToString());
@@ -355,12 +355,12 @@ namespace NanoDll
 
         public bool ChangeCanBitrate(ushort bitrate)
         {
-            throw new LanbeniaException("not implemented", LanbeniaException.ExceptionCause.ERROR);
+            throw new LanbeniaException("not implemented", LanbeniaException.ExceptionCause.NotImplemented);
         }
 
         public bool ChangeCanNodeId(byte nodeId)
         {
-            throw new LanbeniaException("not implemented", LanbeniaException.ExceptionCause.ERROR);
+            throw new LanbeniaException("not implemented", LanbeniaException.ExceptionCause.NotImplemented);
         }
 
         public bool VmmUpload(string filename)

@@ -641,7 +641,7 @@ namespace Nanoflash3
             buttonStopKeychange.Enabled = true;
             // Only FAT selects the USB bus for the keychanger. Every other connection type,
             // including ETHERNET and CAN, uses SPI.
-            nanoDll.InitKeychanger(kccom, blConnectionType == "FAT" ? Lanbenia.BootloaderBus.USB : Lanbenia.BootloaderBus.SPI);
+            nanoDll.InitKeychanger(kccom, blConnectionType == "FAT" ? Lanbenia.BootloaderBus.FileSystem : Lanbenia.BootloaderBus.Com2Spi);
             backgroundWorkerArguments.Add("key", key);
             backgroundWorker1.RunWorkerAsync("keychange");
         }
@@ -773,7 +773,7 @@ namespace Nanoflash3
             buttonStopAnyKC.Enabled = true;
             // Same bus selection as in the keychange: FAT maps to USB and anything else maps to
             // SPI.
-            nanoDll.InitKeychanger(kccom, blConnectionType == "FAT" ? Lanbenia.BootloaderBus.USB : Lanbenia.BootloaderBus.SPI);
+            nanoDll.InitKeychanger(kccom, blConnectionType == "FAT" ? Lanbenia.BootloaderBus.FileSystem : Lanbenia.BootloaderBus.Com2Spi);
             backgroundWorker1.RunWorkerAsync("tunnelToBL");
         }
 
@@ -794,7 +794,7 @@ namespace Nanoflash3
             backgroundWorkerArguments.Add("data", data);
             DisableStartButtons();
             buttonStopAnyKC.Enabled = true;
-            nanoDll.InitKeychanger(kccom, blConnectionType == "FAT" ? Lanbenia.BootloaderBus.USB : Lanbenia.BootloaderBus.SPI);
+            nanoDll.InitKeychanger(kccom, blConnectionType == "FAT" ? Lanbenia.BootloaderBus.FileSystem : Lanbenia.BootloaderBus.Com2Spi);
             backgroundWorker1.RunWorkerAsync("tunnelToKC");
         }
     }

@@ -312,7 +312,7 @@ namespace Nanoflash3
 			buttonMasterStop.Enabled = true;
 			// The keychanger is set up on the UI thread before the worker starts the key
 			// selection.
-			nanoDll.InitKeychanger(comboBoxKcPort2.Text, blConnectionType == "FAT" ? (Lanbenia.BootloaderBus.FAT) : (Lanbenia.BootloaderBus.CAN));
+			nanoDll.InitKeychanger(comboBoxKcPort2.Text, blConnectionType == "FAT" ? (Lanbenia.BootloaderBus.FileSystem) : (Lanbenia.BootloaderBus.CanIxxat));
 			backgroundWorkerArguments.Add("index", Convert.ToByte(comboBoxIndex.Text));
 			backgroundWorker1.RunWorkerAsync("selectKey");
 		}
@@ -534,7 +534,7 @@ namespace Nanoflash3
 
 			// This runs on the UI thread, not through the worker. A LanbeniaException is shown
 			// right away using the DLL's error string.
-			nanoDll.InitKeychanger(kccom, blConnectionType == "FAT" ? (Lanbenia.BootloaderBus.FAT) : (Lanbenia.BootloaderBus.CAN));
+			nanoDll.InitKeychanger(kccom, blConnectionType == "FAT" ? (Lanbenia.BootloaderBus.FileSystem) : (Lanbenia.BootloaderBus.CanIxxat));
 			byte[] salt = null;
 			try
 			{

@@ -8,7 +8,6 @@ using System.IO;
 using System.Net.NetworkInformation;
 using System.Drawing.Printing;
 
-using nanoFieldbusNS;
 
 namespace Nanoflash3
 {

@@ -12,8 +12,10 @@ namespace Nanoflash3
 {
     public partial class Form1 : Form
     {
-        public Form1()
+        public Form1(string mode = "")
         {
+            expert = mode == "expert";
+            evnedor = mode == "evnedor";
             InitializeComponent();
             Init();
             Text = getVersionString();

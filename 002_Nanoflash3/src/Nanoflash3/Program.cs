@@ -10,13 +10,14 @@ namespace Nanoflash3
         /// The main entry point for the application.
         /// </summary>
         [STAThread]
-        static void Main()
+        static void Main(string[] args)
         {
             // Both calls must run before the first window is created, because
             // SetCompatibleTextRenderingDefault throws after that.
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.Run(new Form1());
+            // The first argument, "expert" or "evnedor", chooses the mode; none is the customer mode.
+            Application.Run(new Form1(args.Length > 0 ? args[0] : ""));
         }
 
         // returns the current program version {Major,Minor,Build,Revision}
