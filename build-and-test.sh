@@ -4,6 +4,9 @@
 set -eu
 cd "$(dirname "$0")"
 dotnet build Nanoflash3.slnx -c Debug -nologo -v q
+for out in bin bin/tests; do
+  gcc -shared -fPIC -O2 -o $out/libiphlpapi.so stubs/Iphlpapi/iphlpapi.c
+done
 XUNIT=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 cd bin/tests
 set +e

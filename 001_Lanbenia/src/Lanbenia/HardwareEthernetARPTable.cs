@@ -97,18 +97,16 @@ namespace Lanbenia
         IntPtr buffer = Marshal.AllocHGlobal(24);
 
         Marshal.WriteInt32(buffer, entry.AdapterIndex);
-        // ToInt32 on the pointer assumes the allocation lies below 2 GB, which holds for a 32-bit
-        // process.
-        Marshal.WriteInt32(new IntPtr(buffer.ToInt32() + 4), 6);
+        Marshal.WriteInt32(IntPtr.Add(buffer, 4), 6);
 
         for (int i = 0; i < 6; ++i)
         {
-          Marshal.WriteByte(new IntPtr(buffer.ToInt32() + 8 + i), entry.MACAddress[i]);
+          Marshal.WriteByte(IntPtr.Add(buffer, 8 + i), entry.MACAddress[i]);
         }
 
         for (int i = 6; i < 8; ++i)
         {
-          Marshal.WriteByte(new IntPtr(buffer.ToInt32() + 8 + i), (byte)0);
+          Marshal.WriteByte(IntPtr.Add(buffer, 8 + i), (byte)0);
         }
 
         byte[] ipAddressBA = entry.IPAddress.GetAddressBytes();
@@ -116,11 +114,11 @@ namespace Lanbenia
         {
           // Offset 16 is dwAddr; GetAddressBytes yields network byte order, which is how the
           // native field stores the address.
-          Marshal.WriteByte(new IntPtr(buffer.ToInt32() + (8 + 8) + i), ipAddressBA[i]);
+          Marshal.WriteByte(IntPtr.Add(buffer, (8 + 8) + i), ipAddressBA[i]);
         }
 
         // Offset 20 is dwType; Static (4) makes the entry permanent.
-        Marshal.WriteInt32(new IntPtr(buffer.ToInt32() + 20), ((byte)(entry.EntryType)));
+        Marshal.WriteInt32(IntPtr.Add(buffer, 20), ((byte)(entry.EntryType)));
 
         // The Win32 result code is reduced to a bool; callers in this file do not check it.
         retVal = (CreateIpNetEntry(buffer) == 0);
@@ -136,12 +134,12 @@ namespace Lanbenia
         Marshal.WriteInt32(buffer, entry.AdapterIndex);
         // Deletion only needs index and IP to match; the MAC bytes in this buffer are left
         // uninitialized.
-        Marshal.WriteInt32(new IntPtr(buffer.ToInt32() + 4), 6);
+        Marshal.WriteInt32(IntPtr.Add(buffer, 4), 6);
 
         byte[] ipAddressBA = entry.IPAddress.GetAddressBytes();
         for (int i = 0; i < ipAddressBA.Length; ++i)
         {
-          Marshal.WriteByte(new IntPtr(buffer.ToInt32() + (8 + 8) + i), ipAddressBA[i]);
+          Marshal.WriteByte(IntPtr.Add(buffer, (8 + 8) + i), ipAddressBA[i]);
         }
 
         retVal = (DeleteIpNetEntry(buffer) == 0);
