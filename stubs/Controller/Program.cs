@@ -15,6 +15,7 @@ namespace Controller
   --mode boot|firmware        mode at start [boot]
   --state DIR                 folder for what it received: otp.bin, flash.bin, od.txt, ... [controller-state]
   --ip ADDRESS                Ethernet address on loopback [127.0.0.2]
+  --spi LINK                  SPI adapter's port: a link made to the pseudo-terminal [/dev/ttyUSB90]
   --silent SECONDS            bootloader links stay silent for this long after the start [0]
   --product-code N, --hardware-version N, --bootloader-version N, --build TEXT   version answer";
 
@@ -43,6 +44,9 @@ namespace Controller
                 {
                     case "eth":
                         new EthernetLink(device, IPAddress.Parse(get("ip", "127.0.0.2"))) { SilentUntil = silentUntil };
+                        break;
+                    case "spi":
+                        new SpiLink(device, get("spi", "/dev/ttyUSB90")) { SilentUntil = silentUntil };
                         break;
                     default:
                         Console.Error.WriteLine("unknown link " + link + "\n" + Usage);

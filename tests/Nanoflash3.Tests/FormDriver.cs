@@ -92,6 +92,19 @@ namespace Nanoflash3.Tests
             Text("textBoxBLRXTimeout", receiveTimeoutMs);
         }
 
+        /// <summary>SPI via COM: the port picked from the refreshed list, the baud prescaler chosen.</summary>
+        public void SelectSpi(string port, string prescaler = "256")
+        {
+            Check("buttonSpi");
+            Click("buttonPortrefresh");
+            Ui(() =>
+            {
+                Get<ComboBox>("comboBoxPorts").SelectedItem = port;
+                Get<ComboBox>("comboBoxBaudRate").SelectedItem = prescaler;
+            });
+            Text("textBoxBLRXTimeout", "300");
+        }
+
         /// <summary>Clicks a start button and waits until the worker is done; returns the log it wrote.</summary>
         public string Run(string button, int timeoutMs = 60000)
         {

@@ -45,8 +45,8 @@ namespace Lanbenia
 						//do not wait more than 1 time for answer!!!
 						mBootloader.mStack.Send(sendcmd, 1, true, false);
 					} catch (LanbeniaException e) {
-						if (e.GetExceptionCause == LanbeniaException.ExceptionCause.DeviceIsBusy) {
-							throw e;//throw exception to upper layer if Bootloader CANNOT handle data (busy)
+						if (e.GetExceptionCause == LanbeniaException.ExceptionCause.DeviceIsBusy || e.GetExceptionCause == LanbeniaException.ExceptionCause.Interrupted) {
+							throw e;//throw exception to upper layer if Bootloader CANNOT handle data (busy) or the user stopped
 						}
 
 						//number of maximalSendingAttempts=0 means try until it works...
@@ -81,8 +81,8 @@ namespace Lanbenia
 				try {
 					answer = mBootloader.mStack.Send(sendElements, 1, true, true);
 				} catch (LanbeniaException e) {
-					if (e.GetExceptionCause == LanbeniaException.ExceptionCause.DeviceIsBusy) {
-						throw e;//throw exception to upper layer if Bootloader CANNOT handle data (busy)
+					if (e.GetExceptionCause == LanbeniaException.ExceptionCause.DeviceIsBusy || e.GetExceptionCause == LanbeniaException.ExceptionCause.Interrupted) {
+						throw e;//throw exception to upper layer if Bootloader CANNOT handle data (busy) or the user stopped
 					}
 
 					//number of maximalSendingAttempts=0 means try until it works...

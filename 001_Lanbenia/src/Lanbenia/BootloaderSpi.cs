@@ -121,8 +121,8 @@ namespace Lanbenia
         }
 
         /// <summary>
-        /// Answers by sending the magic command. A failure with cause Unspecified is rethrown, and
-        /// any other cause reads as not in bootloader mode.
+        /// Answers by sending the magic command. An interruption is rethrown, and any other
+        /// failure reads as not in bootloader mode.
         /// </summary>
         public override Boolean CheckIfInBootloaderMode()
         {
@@ -133,7 +133,7 @@ namespace Lanbenia
             }
             catch (LanbeniaException e)
             {
-                if (e.GetExceptionCause == LanbeniaException.ExceptionCause.Unspecified)
+                if (e.GetExceptionCause == LanbeniaException.ExceptionCause.Interrupted)
                 {
                     // Plain rethrow of e, which resets the stack trace.
                     throw e;
