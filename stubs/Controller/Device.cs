@@ -160,7 +160,7 @@ namespace Controller
         /// </summary>
         public byte[] HandleFrame(byte[] frame)
         {
-            bool toFirmware = false;
+            bool toFirmware = false, restart = false;
             byte[] answer;
             lock (Lock)
             {
@@ -185,6 +185,7 @@ namespace Controller
                         break;
                     case CmdReboot:
                         Log("reboot: restarting into the bootloader");
+                        restart = true;
                         break;
                     case CmdVersion:
                         var v = new List<byte>();
@@ -239,7 +240,7 @@ namespace Controller
                 }
                 answer = Frame(version, command, reply ?? Status(status));
             }
-            if (toFirmware) SetMode(false);
+            if (toFirmware || restart) SetMode(!toFirmware);
             return answer;
         }
 

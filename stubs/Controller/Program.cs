@@ -16,6 +16,7 @@ namespace Controller
   --state DIR                 folder for what it received: otp.bin, flash.bin, od.txt, ... [controller-state]
   --ip ADDRESS                Ethernet address on loopback [127.0.0.2]
   --spi LINK                  SPI adapter's port: a link made to the pseudo-terminal [/dev/ttyUSB90]
+  --node-id N, --bitrate KBIT CAN node id and bitrate [1, 1000]
   --silent SECONDS            bootloader links stay silent for this long after the start [0]
   --product-code N, --hardware-version N, --bootloader-version N, --build TEXT   version answer";
 
@@ -48,12 +49,24 @@ namespace Controller
                     case "spi":
                         new SpiLink(device, get("spi", "/dev/ttyUSB90")) { SilentUntil = silentUntil };
                         break;
+                    case "can":
+                        new CanLink(device, byte.Parse(get("node-id", "1")), ushort.Parse(get("bitrate", "1000"))) { SilentUntil = silentUntil };
+                        break;
                     default:
                         Console.Error.WriteLine("unknown link " + link + "\n" + Usage);
                         return 2;
                 }
             }
-            device.Log("ready, " + (device.InBootloader ? "bootloader" : "firmware") + " mode");
+            device.Log("ready, " + (device.InBootloader ? "bootloader" : "firmware") + " mode; type \"restart\" to restart it into the bootloader");
+            if (DateTime.Now < silentUntil)
+            {
+                // The device starts when the silent time is over.
+                Thread.Sleep(silentUntil - DateTime.Now);
+                device.SetMode(device.InBootloader);
+            }
+            string line;
+            while ((line = Console.ReadLine()) != null)
+                if (line.Trim() == "restart") device.SetMode(true);
             Thread.Sleep(Timeout.Infinite);
             return 0;
         }

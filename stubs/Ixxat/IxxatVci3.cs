@@ -2,7 +2,8 @@
 // which is not to be had here. It holds only the members HardwareCanIxxat calls. It lists one
 // adapter and carries CAN frames over UDP on loopback to the controller stand-in (stubs/Controller),
 // one frame a datagram: bitrate in kbit/s (u16 BE), identifier (u32 BE), length, data bytes.
-// IXXAT_STUB_PORT names the controller's port (default 4720); IXXAT_STUB_SERIAL the adapter serial.
+// IXXAT_STUB_PORT names the controller's port (default 4720); IXXAT_STUB_SERIAL the adapter serial;
+// IXXAT_STUB_ADAPTERS the number of adapters plugged in (default 1, each with its own serial).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -30,15 +31,26 @@ namespace Ixxat.Vci3
     {
         public IEnumerator GetEnumerator()
         {
-            return new object[] { new IVciDevice() }.GetEnumerator();
+            string count = Environment.GetEnvironmentVariable("IXXAT_STUB_ADAPTERS");
+            var devices = new List<IVciDevice>();
+            for (int i = 0; i < (count == null ? 1 : int.Parse(count)); i++) devices.Add(new IVciDevice(i));
+            return devices.GetEnumerator();
         }
     }
 
     public class IVciDevice : IDisposable
     {
+        readonly int number;
+        internal IVciDevice(int number) { this.number = number; }
+
+        /// <summary>The serial as the USB-to-CAN adapters report it: text padded with NUL.</summary>
         public object UniqueHardwareId
         {
-            get { return Environment.GetEnvironmentVariable("IXXAT_STUB_SERIAL") ?? "HW000001\0"; }
+            get
+            {
+                string serial = Environment.GetEnvironmentVariable("IXXAT_STUB_SERIAL") ?? "HW000001";
+                return (number == 0 ? serial : serial + "-" + number) + "\0";
+            }
         }
         public string Description { get { return "USB-to-CAN stand-in (loopback)"; } }
         public IBalObject OpenBusAccessLayer() { return new IBalObject(); }
@@ -101,7 +113,9 @@ namespace Ixxat.Vci3.Bal.Can
         internal IPEndPoint Peer;
         internal ushort Bitrate;
         internal bool Started;
-        internal ICanMessageReader Reader;
+        internal int Controls;
+        /// <summary>Every activated channel of the line receives every frame.</summary>
+        internal readonly List<ICanMessageReader> Readers = new List<ICanMessageReader>();
 
         internal static CanLine Get(byte port)
         {
@@ -137,11 +151,17 @@ namespace Ixxat.Vci3.Bal.Can
                     msg.DataLength = (byte)Math.Min(d[6], d.Length - 7);
                     for (int i = 0; i < msg.DataLength; i++) msg.set_Data(i, d[7 + i]);
                     msg.TimeStamp = (uint)Environment.TickCount;
-                    ICanMessageReader reader = Reader;
-                    if (reader != null) reader.Put(msg);
+                    lock (Readers) foreach (ICanMessageReader reader in Readers) reader.Put(msg);
                 }
             }
             catch (Exception) { } // socket closed
+        }
+
+        /// <summary>Puts the adapter on the bus: a datagram of the bitrate alone tells the other side it is there.</summary>
+        internal void Start()
+        {
+            Started = true;
+            Socket.Send(new[] { (byte)(Bitrate >> 8), (byte)Bitrate }, 2, Peer);
         }
 
         internal void Send(CanMessage msg)
@@ -156,10 +176,12 @@ namespace Ixxat.Vci3.Bal.Can
             Socket.Send(d, d.Length, Peer);
         }
 
+        /// <summary>The line goes down when its last control is released.</summary>
         internal void Close()
         {
             lock (sLines)
             {
+                if (--Controls > 0) return;
                 if (Socket != null) Socket.Close();
                 Socket = null;
                 Started = false;
@@ -178,17 +200,17 @@ namespace Ixxat.Vci3.Bal.Can
         }
         public ICanMessageReader GetMessageReader() { return mReader; }
         public ICanMessageWriter GetMessageWriter() { return new ICanMessageWriter(mPort); }
-        public void Activate() { CanLine.Get(mPort).Reader = mReader; }
-        public void Dispose() { CanLine.Get(mPort).Reader = null; }
+        public void Activate() { var line = CanLine.Get(mPort); lock (line.Readers) line.Readers.Add(mReader); }
+        public void Dispose() { var line = CanLine.Get(mPort); lock (line.Readers) line.Readers.Remove(mReader); }
     }
 
     public class ICanControl : IDisposable
     {
         readonly byte mPort;
-        internal ICanControl(byte port) { mPort = port; }
+        internal ICanControl(byte port) { mPort = port; CanLine.Get(port).Controls++; }
         public void InitLine(CanOperatingModes mode, CanBitrate bitrate) { CanLine.Get(mPort).Bitrate = (ushort)bitrate; }
         public void SetAccFilter(CanFilter select, uint code, uint mask) { }
-        public void StartLine() { CanLine.Get(mPort).Started = true; }
+        public void StartLine() { CanLine.Get(mPort).Start(); }
         public void Dispose() { CanLine.Get(mPort).Close(); }
     }
 

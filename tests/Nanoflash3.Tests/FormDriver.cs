@@ -105,6 +105,16 @@ namespace Nanoflash3.Tests
             Text("textBoxBLRXTimeout", "300");
         }
 
+        /// <summary>CAN (IXXAT) at a bitrate and node id, with the adapter serial box as given.</summary>
+        public void SelectCan(string bitrate, string nodeId, string adapterSerial = "")
+        {
+            Check("radioButtonCan");
+            Text("comboBoxCanBitrate", bitrate);
+            Text("textBoxNodeId", nodeId);
+            Text("textBoxIxxatSerial", adapterSerial);
+            Text("textBoxBLRXTimeout", "300");
+        }
+
         /// <summary>Clicks a start button and waits until the worker is done; returns the log it wrote.</summary>
         public string Run(string button, int timeoutMs = 60000)
         {
@@ -117,9 +127,20 @@ namespace Nanoflash3.Tests
                 Thread.Sleep(50);
             }
             Thread.Sleep(100); // RunWorkerCompleted is posted to the UI thread
+            if (Environment.GetEnvironmentVariable("SHOWLOG") != null) Console.Error.WriteLine("== " + button + "\n" + Log);
             return Ui(() => "") + Log;
         }
 
-        public void Dispose() { Ui(() => Form.Close()); }
+        /// <summary>Stops a job still running, as the Stop buttons do, and closes the window.</summary>
+        public void Dispose()
+        {
+            var watch = Stopwatch.StartNew();
+            while (Ui(() => Get<System.ComponentModel.BackgroundWorker>("backgroundWorker1").IsBusy) && watch.ElapsedMilliseconds < 10000)
+            {
+                Ui(() => Get<NanoDll.NanoAPI>("nanoDll").StopWork());
+                Thread.Sleep(100);
+            }
+            Ui(() => Form.Close());
+        }
     }
 }
