@@ -7,11 +7,12 @@ dotnet build Nanoflash3.slnx -c Debug -nologo -v q
 for out in bin bin/tests; do
   gcc -shared -fPIC -O2 -o $out/libiphlpapi.so stubs/Iphlpapi/iphlpapi.c
   gcc -shared -fPIC -O2 -o $out/libmodemlines.so stubs/ModemLines/modemlines.c -ldl
+  chmod +x $out/pd4cmd_extern.exe # Mono starts a program from the working directory only when it is executable
 done
 XUNIT=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 cd bin/tests
 set +e
-LD_PRELOAD=$PWD/libmodemlines.so xvfb-run -a mono "$XUNIT" Nanoflash3.Tests.dll -noshadow -xml ../test-results.xml
+LD_PRELOAD=$PWD/libmodemlines.so xvfb-run -a mono "$XUNIT" Nanoflash3.Tests.dll -noshadow -noappdomain -xml ../test-results.xml
 rc=$?
 set -e
 python3 - <<'PY'

@@ -52,6 +52,7 @@ namespace Controller
         /// <summary>Set by 0x1F51:1 = 0x80 (stop); a following 0x2800:1 = "boot" enters the bootloader.</summary>
         bool stopRequested;
         readonly string stateDir;
+        public string StateDir { get { return stateDir; } }
         public TextWriter Out = Console.Out;
 
         /// <summary>Raised after each change of mode, with true for the bootloader.</summary>

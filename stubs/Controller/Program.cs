@@ -16,6 +16,7 @@ namespace Controller
   --state DIR                 folder for what it received: otp.bin, flash.bin, od.txt, ... [controller-state]
   --ip ADDRESS                Ethernet address on loopback [127.0.0.2]
   --spi LINK                  SPI adapter's port: a link made to the pseudo-terminal [/dev/ttyUSB90]
+  --usb FOLDER                the USB drive: a folder named like the drive, e.g. E: [E:]
   --node-id N, --bitrate KBIT CAN node id and bitrate [1, 1000]
   --silent SECONDS            bootloader links stay silent for this long after the start [0]
   --product-code N, --hardware-version N, --bootloader-version N, --build TEXT   version answer";
@@ -48,6 +49,9 @@ namespace Controller
                         break;
                     case "spi":
                         new SpiLink(device, get("spi", "/dev/ttyUSB90")) { SilentUntil = silentUntil };
+                        break;
+                    case "usb":
+                        new UsbLink(device, get("usb", "E:"));
                         break;
                     case "can":
                         new CanLink(device, byte.Parse(get("node-id", "1")), ushort.Parse(get("bitrate", "1000"))) { SilentUntil = silentUntil };

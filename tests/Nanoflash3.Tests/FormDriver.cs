@@ -115,6 +115,13 @@ namespace Nanoflash3.Tests
             Text("textBoxBLRXTimeout", "300");
         }
 
+        /// <summary>USB: the drive letter typed into the drive box.</summary>
+        public void SelectUsb(string letter)
+        {
+            Check("buttonUsb");
+            Text("driveTextbox", letter);
+        }
+
         /// <summary>Clicks a start button and waits until the worker is done; returns the log it wrote.</summary>
         public string Run(string button, int timeoutMs = 60000)
         {
