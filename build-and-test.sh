@@ -11,6 +11,7 @@ for out in bin bin/tests; do
 done
 XUNIT=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 cd bin/tests
+rm -f ../test-results.xml
 set +e
 LD_PRELOAD=$PWD/libmodemlines.so xvfb-run -a mono "$XUNIT" Nanoflash3.Tests.dll -noshadow -noappdomain -xml ../test-results.xml
 rc=$?

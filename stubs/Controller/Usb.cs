@@ -28,6 +28,7 @@ namespace Controller
         readonly Device device;
         readonly string drive;
         readonly TcpListener odServer;
+        readonly Thread watcher;
         volatile bool closed;
         byte[] firmwareSeen, nanoJSeen;
         public byte[] Firmware;
@@ -53,7 +54,8 @@ namespace Controller
             device.ModeChanged += bootloader => Refresh();
             odServer = new TcpListener(IPAddress.Loopback, odPort);
             odServer.Start();
-            new Thread(Watch) { IsBackground = true }.Start();
+            watcher = new Thread(Watch) { IsBackground = true };
+            watcher.Start();
             new Thread(ServeOd) { IsBackground = true }.Start();
             device.Log("USB drive: " + Path.GetFullPath(drive) + ", OD for pd4cmd_extern on 127.0.0.1:" + odPort);
         }
@@ -227,6 +229,7 @@ namespace Controller
         {
             closed = true;
             odServer.Stop();
+            watcher.Join();
         }
     }
 }
