@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Text;
 
 namespace Controller
@@ -35,7 +36,8 @@ namespace Controller
         public const ushort CmdMagic = 0x2085, CmdContinue = 0x9963, CmdReboot = 0xCBE1, CmdVersion = 0xB5A4,
             CmdOtp = 0x4826, CmdAssignIp = 0x1734, CmdDummy = 0xE7C2, CmdAppHeader = 0x36B5, CmdCrc = 0xD061,
             CmdChangeKey3 = 0xF86B, CmdAesHeader = 0xAF52, CmdSurvey = 0xB5A5, CmdChangeKey4 = 0x6C93,
-            CmdErase = 0xDFEB, CmdWrite = 0xDFCC;
+            CmdErase = 0xDFEB, CmdWrite = 0xDFCC, CmdKeychangeStart = 0x7392, CmdKeychangeChallenge = 0xE4D1,
+            CmdKeychangeFailed = 0xC647, CmdKeychangeDone = 0x6F28;
 
         public readonly object Lock = new object();
         public bool InBootloader;
@@ -46,6 +48,12 @@ namespace Controller
         public byte[] NanoJ;
         public bool NanoJRunning;
         public string AssignedIp;
+        /// <summary>The master key the device trusts (index into MasterKey), the two keys it holds,
+        /// and the challenge a keychange must answer (INFO.BIN 504-511 on USB).</summary>
+        public int MasterKeyIndex;
+        public byte[] Key1, Key2;
+        public readonly byte[] Challenge = new byte[8];
+        static readonly Random random = new Random();
         /// <summary>Every frame command received in bootloader mode, in order, with its number field.</summary>
         public readonly List<string> Received = new List<string>();
         public readonly Dictionary<uint, OdEntry> Od = new Dictionary<uint, OdEntry>();
@@ -76,6 +84,7 @@ namespace Controller
             Od[Key(0x6041, 0)] = new OdEntry(2, 0x0250) { Writable = false };
             Od[Key(0x6060, 0)] = new OdEntry(1, 0);
             if (stateDir != null) Directory.CreateDirectory(stateDir);
+            random.NextBytes(Challenge);
         }
 
         public static uint Key(ushort index, byte sub) { return (uint)index << 8 | sub; }
@@ -145,7 +154,7 @@ namespace Controller
         #endregion
 
         #region bootloader frames
-        static byte[] Frame(ushort version, ushort command, byte[] payload)
+        public static byte[] Frame(ushort version, ushort command, byte[] payload)
         {
             var frame = new List<byte> { 0, 8, (byte)(version >> 8), (byte)version, (byte)(command >> 8), (byte)command,
                 (byte)(payload.Length >> 8), (byte)payload.Length };
@@ -169,10 +178,11 @@ namespace Controller
                 int headerSize = frame[0] << 8 | frame[1];
                 ushort version = (ushort)(frame[2] << 8 | frame[3]);
                 ushort command = (ushort)(frame[4] << 8 | frame[5]);
+                ushort request = command;
                 int number = frame[6] << 8 | frame[7];
                 if (headerSize != 8 && headerSize != 32 || frame.Length < headerSize) return Frame(version, command, Status("HEAD"));
                 byte[] payload = frame.Skip(headerSize).ToArray();
-                Received.Add(string.Format("{0:X4} {1}", command, number));
+                Received.Add(string.Format("{0:X4} {1}", request, number));
                 if (command != CmdWrite && command != CmdErase) Log(string.Format("frame 0x{0:X4}, {1} bytes", command, payload.Length));
                 string status = "OKAY";
                 byte[] reply = null;
@@ -229,9 +239,20 @@ namespace Controller
                         status = expected == Crc32(Flash.Values.SelectMany(b => b)) ? "OKAY" : "CRCE";
                         Log("CRC check: " + status);
                         break;
+                    case CmdKeychangeStart:
+                        random.NextBytes(Challenge);
+                        command = CmdKeychangeChallenge;
+                        reply = Status("OKAY").Concat(Challenge).ToArray();
+                        break;
+                    case CmdChangeKey3:
+                        // A keychange answer starts with "OKAY"; a .fw key chunk is taken as it is.
+                        if (payload.Length < 6 || Encoding.ASCII.GetString(payload, 0, 4) != "OKAY") break;
+                        bool done = Keychange(payload.Skip(4).ToArray());
+                        command = done ? CmdKeychangeDone : CmdKeychangeFailed;
+                        status = done ? "OKAY" : "FAIL";
+                        break;
                     case CmdAppHeader:
                     case CmdAesHeader:
-                    case CmdChangeKey3:
                     case CmdChangeKey4:
                         break;
                     default:
@@ -244,6 +265,57 @@ namespace Controller
             if (toFirmware || restart) SetMode(!toFirmware);
             return answer;
         }
+
+        #region keychange
+        /// <summary>Master key number i, as the keychanger dongle and the device both hold it.</summary>
+        public static byte[] MasterKey(int i)
+        {
+            using (var sha = SHA256.Create()) return sha.ComputeHash(Encoding.ASCII.GetBytes("master key " + i)).Take(16).ToArray();
+        }
+
+        /// <summary>The key sealed (or unsealed) for a challenge: XOR with a SHA-256 stream of master and challenge.</summary>
+        public static byte[] Seal(byte[] master, byte[] challenge, byte[] key)
+        {
+            var stream = new List<byte>();
+            using (var sha = SHA256.Create())
+                for (int block = 0; stream.Count < key.Length; block++)
+                    stream.AddRange(sha.ComputeHash(master.Concat(challenge).Concat(new[] { (byte)block }).ToArray()));
+            return key.Select((b, i) => (byte)(b ^ stream[i])).ToArray();
+        }
+
+        /// <summary>Proves the sealed key was made with the master key for this challenge.</summary>
+        public static byte[] Mac(byte[] master, byte[] challenge, byte[] body)
+        {
+            using (var hmac = new HMACSHA256(master)) return hmac.ComputeHash(body.Concat(challenge).ToArray()).Take(8).ToArray();
+        }
+
+        /// <summary>
+        /// Carries out a keychange answer: sub-command (BE16), sealed key, MAC. Sub-commands 0/3
+        /// change the first key, 1/4 the second, 2 both (the key's halves). Returns false when the
+        /// MAC does not fit the device's master key and current challenge.
+        /// </summary>
+        public bool Keychange(byte[] answer)
+        {
+            int sub = answer[0] << 8 | answer[1];
+            byte[] sealedKey = answer.Skip(2).Take(answer.Length - 10).ToArray();
+            byte[] master = MasterKey(MasterKeyIndex);
+            if (answer.Length < 11 || !Mac(master, Challenge, answer.Take(answer.Length - 8).ToArray()).SequenceEqual(answer.Skip(answer.Length - 8)))
+            {
+                Log("keychange refused: the answer does not fit master key " + MasterKeyIndex + " and the challenge");
+                return false;
+            }
+            byte[] key = Seal(master, Challenge, sealedKey);
+            if (sub == 0 || sub == 3) Key1 = key;
+            else if (sub == 1 || sub == 4) Key2 = key;
+            else { Key1 = key.Take(key.Length / 2).ToArray(); Key2 = key.Skip(key.Length / 2).ToArray(); }
+            random.NextBytes(Challenge);
+            Log("keychange " + sub + ": key 1 " + Hex(Key1) + ", key 2 " + Hex(Key2));
+            Save("keys.txt", Encoding.ASCII.GetBytes("key1 " + Hex(Key1) + "\nkey2 " + Hex(Key2) + "\n"));
+            return true;
+        }
+
+        static string Hex(byte[] b) { return b == null ? "-" : BitConverter.ToString(b).Replace("-", ""); }
+        #endregion
 
         /// <summary>OTP bytes are programmed once: a byte that is no longer 0xFF cannot be written again.</summary>
         string WriteOtp(byte[] payload)

@@ -16,6 +16,8 @@ namespace Controller
   --state DIR                 folder for what it received: otp.bin, flash.bin, od.txt, ... [controller-state]
   --ip ADDRESS                Ethernet address on loopback [127.0.0.2]
   --spi LINK                  SPI adapter's port: a link made to the pseudo-terminal [/dev/ttyUSB90]
+  --kc LINK                   keychanger dongle's port, a link to a second pseudo-terminal [/dev/ttyUSB92]
+  --master-key N              the master key the device trusts [0]
   --usb FOLDER                the USB drive: a folder named like the drive, e.g. E: [E:]
   --node-id N, --bitrate KBIT CAN node id and bitrate [1, 1000]
   --silent SECONDS            bootloader links stay silent for this long after the start [0]
@@ -38,6 +40,7 @@ namespace Controller
             device.HardwareVersion = number(get("hardware-version", "0x00000002"));
             device.BootloaderVersion = number(get("bootloader-version", "0x00010005"));
             device.Build = get("build", device.Build);
+            device.MasterKeyIndex = int.Parse(get("master-key", "0"));
             DateTime silentUntil = DateTime.Now.AddSeconds(double.Parse(get("silent", "0"), CultureInfo.InvariantCulture));
 
             foreach (string link in get("links", "eth").Split(','))
@@ -49,6 +52,9 @@ namespace Controller
                         break;
                     case "spi":
                         new SpiLink(device, get("spi", "/dev/ttyUSB90")) { SilentUntil = silentUntil };
+                        break;
+                    case "kc":
+                        new KeychangerLink(get("kc", "/dev/ttyUSB92"), device.Log);
                         break;
                     case "usb":
                         new UsbLink(device, get("usb", "E:"));

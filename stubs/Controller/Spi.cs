@@ -1,6 +1,6 @@
 // Part of the controller stand-in (see Device.cs): the COM-to-SPI adapter on a pseudo-terminal.
 // Frames both ways are 'N' 'T' lenHi lenLo + an internal frame. A command frame is acknowledged
-// with one byte; its answer is fetched with the dummy command (0xE7C2). An erase takes time on
+// with one byte; its answer is fetched with the dummy command (0xE7C2) or an empty frame. An erase takes time on
 // the device, so its first dummy is answered BUSY.
 using System;
 using System.Collections.Generic;
@@ -57,7 +57,8 @@ namespace Controller
 
         void Answer(byte[] frame)
         {
-            bool dummy = frame.Length >= 6 && (frame[4] << 8 | frame[5]) == Device.CmdDummy;
+            // An empty frame (the dummy sent while the internal layer is skipped) fetches the answer too.
+            bool dummy = frame.Length == 0 || frame.Length >= 6 && (frame[4] << 8 | frame[5]) == Device.CmdDummy;
             if (!dummy)
             {
                 pending = device.HandleFrame(frame);

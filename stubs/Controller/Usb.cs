@@ -32,15 +32,12 @@ namespace Controller
         volatile bool closed;
         byte[] firmwareSeen, nanoJSeen;
         public byte[] Firmware;
-        /// <summary>Eight bytes at INFO.BIN 504, the challenge a keychange answers.</summary>
-        public readonly byte[] Challenge = new byte[8];
         public string Serial = "SN0000001";
 
         public UsbLink(Device device, string drive, int odPort = 4730)
         {
             this.device = device;
             this.drive = drive;
-            new Random().NextBytes(Challenge);
             Directory.CreateDirectory(drive);
             Firmware = Encoding.ASCII.GetBytes("firmware image of the stand-in\n");
             File.WriteAllBytes(Path.Combine(drive, "FIRMWARE.BIN"), Firmware);
@@ -88,7 +85,7 @@ namespace Controller
                 Put(info, 64, device.OdRead(0x1008, 0).Text);
                 Put(info, 100, device.OdRead(0x1009, 0).Text);
                 Put(info, 112, device.Build);
-                Challenge.CopyTo(info, 504);
+                device.Challenge.CopyTo(info, 504);
                 File.WriteAllBytes(Path.Combine(drive, "INFO.BIN"), info);
                 string bootmode = Path.Combine(drive, "BOOTMODE.!!!");
                 if (device.InBootloader) File.WriteAllText(bootmode, "");

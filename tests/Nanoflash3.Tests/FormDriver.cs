@@ -122,6 +122,13 @@ namespace Nanoflash3.Tests
             Text("driveTextbox", letter);
         }
 
+        /// <summary>Picks a port from a refreshed port list (the keychanger's boxes).</summary>
+        public void PickPort(string refreshButton, string combo, string port)
+        {
+            Click(refreshButton);
+            Ui(() => Get<ComboBox>(combo).SelectedItem = port);
+        }
+
         /// <summary>Clicks a start button and waits until the worker is done; returns the log it wrote.</summary>
         public string Run(string button, int timeoutMs = 60000)
         {

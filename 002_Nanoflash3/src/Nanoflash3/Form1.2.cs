@@ -218,18 +218,6 @@ namespace Nanoflash3
                     nanoDll.nano.ChangeBootloaderParameter(namespaceEntry.Key.ToString(), 
                         bootloaderReceiveTimeoutMs == null ? textBoxBLRXTimeout.Text : bootloaderReceiveTimeoutMs);
                 }
-                if (namespaceEntry.Key.ToString().EndsWith("Keychanger_Hardware_transmitTimeout"))
-                {
-                    nanoDll.nano.ChangeBootloaderParameter(namespaceEntry.Key.ToString(), textBoxKCTXTimeout.Text);
-                }
-                if (namespaceEntry.Key.ToString().EndsWith("Keychanger_Hardware_receiveTimeout"))
-                {
-                    nanoDll.nano.ChangeBootloaderParameter(namespaceEntry.Key.ToString(), textBoxKCRXTimeout.Text);
-                }
-                if (namespaceEntry.Key.ToString().EndsWith("maximalSendingAttemptsKeychanger"))
-                {
-                    nanoDll.nano.ChangeBootloaderParameter(namespaceEntry.Key.ToString(), textBox5.Text);
-                }
                 if (namespaceEntry.Key.ToString().EndsWith("bootupMessageDetection"))
                 {
                     // The value is written as lowercase "true" or "false".
@@ -246,6 +234,17 @@ namespace Nanoflash3
                     nanoDll.nano.ChangeBootloaderParameter(namespaceEntry.Key.ToString(), bootupMessageIsValid);
                 }
             }
+        }
+        /// <summary>
+        /// Creates the keychanger and hands it the Timing tab's KC values and the protocol version,
+        /// which exist only in the keychanger's configuration.
+        /// </summary>
+        private void InitKeychanger(string comPort, Lanbenia.BootloaderBus bootloaderBus) {
+            nanoDll.InitKeychanger(comPort, bootloaderBus);
+            nanoDll.nano.ChangeKeychangerParameter("Keychanger_Hardware_transmitTimeout", textBoxKCTXTimeout.Text);
+            nanoDll.nano.ChangeKeychangerParameter("Keychanger_Hardware_receiveTimeout", textBoxKCRXTimeout.Text);
+            nanoDll.nano.ChangeKeychangerParameter("maximalSendingAttemptsKeychanger", textBox5.Text);
+            nanoDll.nano.ChangeKeychangerParameter("bootloaderProtocolVersion", version == "0x0200" ? 512.ToString() : 256.ToString());
         }
         /// <summary>
         /// set all start buttons to active.
@@ -641,7 +640,7 @@ namespace Nanoflash3
             buttonStopKeychange.Enabled = true;
             // Only FAT selects the USB bus for the keychanger. Every other connection type,
             // including ETHERNET and CAN, uses SPI.
-            nanoDll.InitKeychanger(kccom, blConnectionType == "FAT" ? Lanbenia.BootloaderBus.FileSystem : Lanbenia.BootloaderBus.Com2Spi);
+            InitKeychanger(kccom, blConnectionType == "FAT" ? Lanbenia.BootloaderBus.FileSystem : Lanbenia.BootloaderBus.Com2Spi);
             backgroundWorkerArguments.Add("key", key);
             backgroundWorker1.RunWorkerAsync("keychange");
         }
@@ -773,7 +772,7 @@ namespace Nanoflash3
             buttonStopAnyKC.Enabled = true;
             // Same bus selection as in the keychange: FAT maps to USB and anything else maps to
             // SPI.
-            nanoDll.InitKeychanger(kccom, blConnectionType == "FAT" ? Lanbenia.BootloaderBus.FileSystem : Lanbenia.BootloaderBus.Com2Spi);
+            InitKeychanger(kccom, blConnectionType == "FAT" ? Lanbenia.BootloaderBus.FileSystem : Lanbenia.BootloaderBus.Com2Spi);
             backgroundWorker1.RunWorkerAsync("tunnelToBL");
         }
 
@@ -794,7 +793,7 @@ namespace Nanoflash3
             backgroundWorkerArguments.Add("data", data);
             DisableStartButtons();
             buttonStopAnyKC.Enabled = true;
-            nanoDll.InitKeychanger(kccom, blConnectionType == "FAT" ? Lanbenia.BootloaderBus.FileSystem : Lanbenia.BootloaderBus.Com2Spi);
+            InitKeychanger(kccom, blConnectionType == "FAT" ? Lanbenia.BootloaderBus.FileSystem : Lanbenia.BootloaderBus.Com2Spi);
             backgroundWorker1.RunWorkerAsync("tunnelToKC");
         }
     }

@@ -312,7 +312,7 @@ namespace Nanoflash3
 			buttonMasterStop.Enabled = true;
 			// The keychanger is set up on the UI thread before the worker starts the key
 			// selection.
-			nanoDll.InitKeychanger(comboBoxKcPort2.Text, blConnectionType == "FAT" ? (Lanbenia.BootloaderBus.FileSystem) : (Lanbenia.BootloaderBus.CanIxxat));
+			InitKeychanger(comboBoxKcPort2.Text, blConnectionType == "FAT" ? (Lanbenia.BootloaderBus.FileSystem) : (Lanbenia.BootloaderBus.CanIxxat));
 			backgroundWorkerArguments.Add("index", Convert.ToByte(comboBoxIndex.Text));
 			backgroundWorker1.RunWorkerAsync("selectKey");
 		}
