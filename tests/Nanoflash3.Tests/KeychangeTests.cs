@@ -109,19 +109,28 @@ namespace Nanoflash3.Tests
         }
 
         [Fact]
-        public void MasterKeySelectionAndStopWithTimingRetries()
+        public void MasterKeySelection()
         {
             ui.PickPort("button10", "comboBoxKcPort2", DonglePort);
             ui.Text("comboBoxIndex", "7");
             Assert.Contains("**SUCCESS**", ui.Run("buttonMasterStart"));
             Assert.Equal(7, dongle.MasterKeyIndex);
+        }
 
-            // "Retries KC" 0 reaches the keychanger: it retries until Stop.
-            ui.Text("textBox5", "0");
-            dongle.Silent = true;
-            ui.Click("buttonMasterStart");
-            System.Threading.Thread.Sleep(1500);
-            Assert.Contains("INTERRUPTED", ui.Run("buttonMasterStop"), StringComparison.OrdinalIgnoreCase);
+        [Fact]
+        public void StopInterruptsAKeychangeThatRetriesAsTheTimingTabSays()
+        {
+            using (new EthernetLink(device, IPAddress.Parse("127.0.0.2")))
+            {
+                ui.SelectEthernet();
+                // "Retries KC" 0 reaches the keychanger: it retries a silent dongle until Stop.
+                ui.Text("textBox5", "0");
+                dongle.Silent = true;
+                ui.Text("textBoxKey", Path.Combine(dir, "key16.bin"));
+                ui.Click("buttonStartKeychange");
+                System.Threading.Thread.Sleep(1500);
+                Assert.Contains("INTERRUPTED", ui.Run("buttonStopKeychange"), StringComparison.OrdinalIgnoreCase);
+            }
         }
 
         [Fact]
