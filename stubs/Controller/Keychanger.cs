@@ -41,26 +41,11 @@ namespace Controller
 
         void Serve()
         {
-            var input = new List<byte>();
-            var buffer = new byte[4096];
-            int n;
-            while ((n = pty.Read(buffer)) > 0)
+            pty.ReadNtFrames(frame =>
             {
-                input.AddRange(buffer.Take(n));
-                while (true)
-                {
-                    while (input.Count >= 2 && !(input[0] == 'N' && input[1] == 'T')) input.RemoveAt(0);
-                    if (input.Count < 4) break;
-                    int length = input[2] << 8 | input[3];
-                    if (input.Count < 4 + length) break;
-                    byte[] frame = input.Skip(4).Take(length).ToArray();
-                    input.RemoveRange(0, 4 + length);
-                    byte[] answer = Silent ? null : Answer(frame);
-                    if (answer == null) continue;
-                    int told = answer.Length + (WrongLength ? 1 : 0);
-                    pty.Write(new byte[] { (byte)'N', (byte)'T', (byte)(told >> 8), (byte)told }.Concat(answer).ToArray());
-                }
-            }
+                byte[] answer = Silent ? null : Answer(frame);
+                if (answer != null) pty.WriteNt(answer, WrongLength ? 1 : 0);
+            });
         }
 
         static byte[] Ok(params byte[][] parts) { return Encoding.ASCII.GetBytes("OKAY").Concat(parts.SelectMany(p => p)).ToArray(); }

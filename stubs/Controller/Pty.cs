@@ -2,6 +2,8 @@
 // The program opens the slave side (named by a link such as /dev/ttyUSB90, which
 // SerialPort.GetPortNames lists); the stand-in reads and writes the master side.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices;
 
 namespace Controller
@@ -61,6 +63,38 @@ namespace Controller
         public void Write(byte[] data)
         {
             write(master, data, (IntPtr)data.Length);
+        }
+
+        /// <summary>
+        /// Reads 'N' 'T' lenHi lenLo + len bytes frames until the terminal closes, skipping bytes
+        /// before a frame's 'N' 'T', and hands each frame (without the four bytes) on.
+        /// </summary>
+        public void ReadNtFrames(Action<byte[]> onFrame)
+        {
+            var input = new List<byte>();
+            var buffer = new byte[4096];
+            int n;
+            while ((n = Read(buffer)) > 0)
+            {
+                input.AddRange(buffer.Take(n));
+                while (true)
+                {
+                    while (input.Count >= 2 && !(input[0] == 'N' && input[1] == 'T')) input.RemoveAt(0);
+                    if (input.Count < 4) break;
+                    int length = input[2] << 8 | input[3];
+                    if (input.Count < 4 + length) break;
+                    byte[] frame = input.Skip(4).Take(length).ToArray();
+                    input.RemoveRange(0, 4 + length);
+                    onFrame(frame);
+                }
+            }
+        }
+
+        /// <summary>Writes a frame with 'N' 'T' and its length (told differently when lengthError is set).</summary>
+        public void WriteNt(byte[] frame, int lengthError = 0)
+        {
+            int told = frame.Length + lengthError;
+            Write(new byte[] { (byte)'N', (byte)'T', (byte)(told >> 8), (byte)told }.Concat(frame).ToArray());
         }
 
         public void Dispose()

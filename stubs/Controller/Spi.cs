@@ -29,30 +29,9 @@ namespace Controller
             device.Log("SPI adapter: " + pty.PortName + " (" + pty.SlavePath + ")");
         }
 
-        static byte[] Nt(byte[] frame)
-        {
-            return new byte[] { (byte)'N', (byte)'T', (byte)(frame.Length >> 8), (byte)frame.Length }.Concat(frame).ToArray();
-        }
-
         void Serve()
         {
-            var input = new List<byte>();
-            var buffer = new byte[4096];
-            int n;
-            while ((n = pty.Read(buffer)) > 0)
-            {
-                input.AddRange(buffer.Take(n));
-                while (true)
-                {
-                    while (input.Count >= 2 && !(input[0] == 'N' && input[1] == 'T')) input.RemoveAt(0);
-                    if (input.Count < 4) break;
-                    int length = input[2] << 8 | input[3];
-                    if (input.Count < 4 + length) break;
-                    byte[] frame = input.Skip(4).Take(length).ToArray();
-                    input.RemoveRange(0, 4 + length);
-                    if (DateTime.Now >= SilentUntil) Answer(frame);
-                }
-            }
+            pty.ReadNtFrames(frame => { if (DateTime.Now >= SilentUntil) Answer(frame); });
         }
 
         void Answer(byte[] frame)
@@ -71,10 +50,10 @@ namespace Controller
             if (busyLeft > 0)
             {
                 busyLeft--;
-                pty.Write(Nt(new byte[] { 0, 8, frame[2], frame[3], 0xE7, 0xC2, 0, 4 }.Concat(Encoding.ASCII.GetBytes("BUSY")).ToArray()));
+                pty.WriteNt(new byte[] { 0, 8, frame[2], frame[3], 0xE7, 0xC2, 0, 4 }.Concat(Encoding.ASCII.GetBytes("BUSY")).ToArray());
                 return;
             }
-            pty.Write(Nt(pending));
+            pty.WriteNt(pending);
             pending = null;
         }
 

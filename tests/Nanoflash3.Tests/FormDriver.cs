@@ -141,8 +141,7 @@ namespace Nanoflash3.Tests
                 Thread.Sleep(50);
             }
             Thread.Sleep(100); // RunWorkerCompleted is posted to the UI thread
-            if (Environment.GetEnvironmentVariable("SHOWLOG") != null) Console.Error.WriteLine("== " + button + "\n" + Log);
-            return Ui(() => "") + Log;
+            return Log;
         }
 
         /// <summary>Stops a job still running, as the Stop buttons do, and closes the window.</summary>
