@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
 /// <summary>
@@ -55,6 +56,8 @@ class UserSettings
     // methods
     private void CreateUniqueName(ref string parameterName, ushort suffix = 1)
     {
+        // '=' is replaced before the names are compared, as it is in the name kept.
+        parameterName = parameterName.Replace('=', '_');
         bool isDouble = false;
         for (int i = 0; i < mTextbox.Count; i++)
             if (mTextboxName[i] == parameterName)
@@ -206,7 +209,8 @@ class UserSettings
 
     /// <summary>
     /// Text is saved for text, masked and combo boxes, Checked for check boxes and radio buttons,
-    /// SelectedIndex for tabs and lists, InitialDirectory for dialogs and Visible for panels.
+    /// SelectedIndex for tabs and lists, InitialDirectory for dialogs and Visible for panels
+    /// whose parent is shown.
     /// </summary>
     public void Save(string filename)
     {
@@ -222,7 +226,8 @@ class UserSettings
             {
                 if (mTextboxId[j] == i)
                 {
-                    settingsList.Add(mTextboxName[j].ToString() + "=" + mTextbox[j].Text);
+                    // A multiline text is escaped so that its line breaks stay on one line.
+                    settingsList.Add(mTextboxName[j].ToString() + "=" + (mTextbox[j].Multiline ? Regex.Escape(mTextbox[j].Text) : mTextbox[j].Text));
                     break;
                 }
             }
@@ -296,7 +301,10 @@ class UserSettings
             {
                 if (mPanelId[j] == i)
                 {
-                    settingsList.Add(mPanelName[j].ToString() + "=" + mPanel[j].Visible);
+                    // Visible reads false while a parent is hidden, so such a panel is not saved and
+                    // keeps its own state.
+                    if (mPanel[j].Parent == null || mPanel[j].Parent.Visible)
+                        settingsList.Add(mPanelName[j].ToString() + "=" + mPanel[j].Visible);
                     break;
                 }
             }
@@ -329,7 +337,7 @@ class UserSettings
                 {
                     if (mTextboxName[i] == keyValuePair[0])
                     {
-                        mTextbox[i].Text = keyValuePair[1];
+                        mTextbox[i].Text = mTextbox[i].Multiline ? Regex.Unescape(keyValuePair[1]) : keyValuePair[1];
                     }
                 }
 

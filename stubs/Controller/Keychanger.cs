@@ -26,9 +26,10 @@ namespace Controller
         public int MasterKeyIndex;
         int pendingSub = -1;
         byte[] pendingKey;
-        /// <summary>Test knobs: answer every frame with this command; send a wrong NT length; answer nothing.</summary>
+        /// <summary>Test knobs: answer every frame with this command; send a wrong NT length; answer nothing; answer late.</summary>
         public ushort? ForceCommand;
         public bool WrongLength, Silent;
+        public int DelayMs;
         public string PortName { get { return pty.PortName; } }
 
         public KeychangerLink(string link, Action<string> log)
@@ -44,6 +45,7 @@ namespace Controller
             pty.ReadNtFrames(frame =>
             {
                 byte[] answer = Silent ? null : Answer(frame);
+                Thread.Sleep(DelayMs);
                 if (answer != null) pty.WriteNt(answer, WrongLength ? 1 : 0);
             });
         }

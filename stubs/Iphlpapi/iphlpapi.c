@@ -101,10 +101,3 @@ int DeleteIpNetEntry(const MIB_IPNETROW *row)
     created[i] = created[--createdCount];
     return NO_ERROR;
 }
-
-/* The table buffer comes from Marshal.AllocCoTaskMem, which is malloc under Mono. */
-int FreeMibTable(void *table)
-{
-    free(table);
-    return NO_ERROR;
-}

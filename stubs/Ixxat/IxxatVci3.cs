@@ -3,7 +3,8 @@
 // adapter and carries CAN frames over UDP on loopback to the controller stand-in (stubs/Controller),
 // one frame a datagram: bitrate in kbit/s (u16 BE), identifier (u32 BE), length, data bytes.
 // IXXAT_STUB_PORT names the controller's port (default 4720); IXXAT_STUB_SERIAL the adapter serial;
-// IXXAT_STUB_ADAPTERS the number of adapters plugged in (default 1, each with its own serial).
+// IXXAT_STUB_ADAPTERS the number of adapters plugged in (default 1, each with its own serial);
+// IXXAT_STUB_GUID, when set, makes the adapters report their id as a Guid holding the serial text.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -43,13 +44,16 @@ namespace Ixxat.Vci3
         readonly int number;
         internal IVciDevice(int number) { this.number = number; }
 
-        /// <summary>The serial as the USB-to-CAN adapters report it: text padded with NUL.</summary>
+        /// <summary>The serial as the USB-to-CAN adapters report it: text padded with NUL, or a Guid of its bytes.</summary>
         public object UniqueHardwareId
         {
             get
             {
                 string serial = Environment.GetEnvironmentVariable("IXXAT_STUB_SERIAL") ?? "HW000001";
-                return (number == 0 ? serial : serial + "-" + number) + "\0";
+                serial = number == 0 ? serial : serial + "-" + number;
+                if (Environment.GetEnvironmentVariable("IXXAT_STUB_GUID") != null)
+                    return new Guid(System.Text.Encoding.ASCII.GetBytes(serial.PadRight(16, '\0')));
+                return serial + "\0";
             }
         }
         public string Description { get { return "USB-to-CAN stand-in (loopback)"; } }
@@ -233,14 +237,10 @@ namespace Ixxat.Vci3.Bal.Can
             if (mEvent != null) mEvent.Set();
         }
 
-        /// <summary>Takes the oldest frame; signals the event again while frames are waiting.</summary>
+        /// <summary>Takes the oldest frame, if any. The event is signalled only when a frame arrives.</summary>
         public bool ReadMessage(out CanMessage msg)
         {
-            lock (mFifo)
-            {
-                msg = mFifo.Count > 0 ? mFifo.Dequeue() : null;
-                if (mFifo.Count > 0 && mEvent != null) mEvent.Set();
-            }
+            lock (mFifo) msg = mFifo.Count > 0 ? mFifo.Dequeue() : null;
             return msg != null;
         }
         public void Dispose() { }

@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using Controller;
+using Lanbenia;
 using Xunit;
 
 namespace Nanoflash3.Tests
@@ -28,6 +31,7 @@ namespace Nanoflash3.Tests
             ui.Dispose();
             link.Dispose();
             Environment.SetEnvironmentVariable("IXXAT_STUB_ADAPTERS", null);
+            Environment.SetEnvironmentVariable("IXXAT_STUB_GUID", null);
             Directory.Delete(dir, true);
         }
 
@@ -44,6 +48,40 @@ namespace Nanoflash3.Tests
             Assert.Contains("**SUCCESS**", ui.Run("buttonCheckConnection"));
             ui.SelectCan("125", "9", "HW999");
             Assert.Contains("\"HW999\" could not be found", ui.Run("buttonCheckConnection"));
+
+            // Two adapters that report their id as a Guid: their serials are listed, and one is chosen by serial.
+            Environment.SetEnvironmentVariable("IXXAT_STUB_GUID", "1");
+            Environment.SetEnvironmentVariable("IXXAT_STUB_ADAPTERS", "2");
+            ui.SelectCan("125", "9");
+            Assert.Contains("among: HW000001,HW000001-1", ui.Run("buttonCheckConnection"));
+            ui.SelectCan("125", "9", "HW000001-1");
+            Assert.Contains("**SUCCESS**", ui.Run("buttonCheckConnection"));
+        }
+
+        static HardwareCanIxxat OpenAdapter()
+        {
+            var hardware = new HardwareCanIxxat();
+            hardware.SetModuleConfiguration(new ConfigurationValues("Hardware_baudrate=500,Hardware_nodeId=5,Hardware_adapterSerial=HW000001," +
+                "Hardware_receiveTimeout=1000,Hardware_transmitTimeout=1000,Hardware_bootupMessageIsValid=false"), "");
+            hardware.Open();
+            return hardware;
+        }
+
+        [Fact]
+        public void AnAdapterReceivesItsAnswerAfterAnotherOpenedAndPastAStrayFrame()
+        {
+            HardwareCanIxxat first = OpenAdapter();
+            OpenAdapter().Close();
+            var request = new List<byte> { 0, 0, 6, 5, 0x40, 0x41, 0x60, 0, 0, 0, 0, 0 }; // SDO upload 6041:00
+            ushort tries = 0;
+            Assert.Equal(0x85, first.Send(request, true, 1, ref tries)[3]);
+
+            // A frame of node 6 and then the answer both arrive before the receive waits.
+            link.OtherNode = 6;
+            first.Send(request, false, 1, ref tries);
+            Thread.Sleep(300);
+            Assert.Equal(0x85, first.Receive()[3]);
+            first.Close();
         }
 
         [Fact]
@@ -130,6 +168,13 @@ namespace Nanoflash3.Tests
             Assert.Contains("CANopen: Write on a read only object", ui.Run("button1"));
             ui.Text("textBoxIndex", "5FFF");
             Assert.Contains("CANopen: tried to access object that does not exist", ui.Run("button17"));
+            // The size of a string entry cannot be read, and that error ends the write.
+            ui.Text("textBoxIndex", "1008");
+            Assert.Contains("this function is for expedited upload only!", ui.Run("button1"));
+            // A subindex that is not hex stops the read before it starts; the buttons stay usable.
+            ui.Text("textBoxSubindex", "zz");
+            Assert.ThrowsAny<Exception>(() => ui.Click("button17"));
+            ui.Text("textBoxSubindex", "0");
 
             link.OtherNode = 6;
             ui.Text("textBoxIndex", "6041");
@@ -149,6 +194,11 @@ namespace Nanoflash3.Tests
             ui.Text("comboBoxNewBitrate", "250");
             Assert.Contains("not implemented", ui.Run("buttonStartCan"));
             Assert.Contains("unknown action \"grabBootup\"", ui.Run("buttonGrabBootup"));
+            ui.Check("radioButtonNewNodeId");
+            ui.Text("textBoxNewNodeId", "x");
+            string log = ui.Run("buttonStartCan");
+            Assert.Contains("**FAIL**", log);
+            Assert.DoesNotContain("grabBootup", log);
             Assert.True(FormDriver.Ui(() => ui.Get<Button>("buttonStartCan").Enabled));
         }
     }

@@ -123,6 +123,11 @@ namespace Nanoflash3.Tests
             Assert.Equal("127.0.0.3", ui.Get<MaskedTextBox>("ipAddressTextBox2").Text);
             ui.Text("ipAddressTextBox", "127.0.0.x");
             Assert.Contains("Error: Invalid IP address: 127.0.0.x", ui.Run("buttonAssignIP"));
+            // The current address is cleared while the continue runs: no page opens, the buttons come back.
+            ui.Text("ipAddressTextBox2", "127.0.0.2");
+            Assert.Contains("Error: Invalid IP address", ui.Run("buttonContinueAndStartNanoIP", then: () => ui.Get<MaskedTextBox>("ipAddressTextBox2").Text = ""));
+            Assert.True(FormDriver.Ui(() => ui.Get<Button>("buttonContinueAndStartNanoIP").Enabled));
+            device.SetMode(true);
             ui.Text("ipAddressTextBox2", "127.0.0.2");
             Assert.Contains("**SUCCESS**", ui.Run("buttonContinueAndStartNanoIP"));
             Assert.False(device.InBootloader);

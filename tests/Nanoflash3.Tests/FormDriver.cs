@@ -65,8 +65,8 @@ namespace Nanoflash3.Tests
         public void Text(string control, string text) { Ui(() => Get<Control>(control).Text = text); }
         public void Check(string control) { Ui(() => { var b = Get<Control>(control); if (b is RadioButton) ((RadioButton)b).Checked = true; else ((CheckBox)b).Checked = true; }); }
         public void Uncheck(string control) { Ui(() => ((CheckBox)Get<Control>(control)).Checked = false); }
-        /// <summary>Brings the button's tab to the front, as a user does, and clicks it.</summary>
-        public void Click(string button)
+        /// <summary>Brings the button's tab to the front, as a user does, and clicks it; then does what the user does next, before the job can end.</summary>
+        public void Click(string button, Action then = null)
         {
             Ui(() =>
             {
@@ -74,6 +74,7 @@ namespace Nanoflash3.Tests
                 for (Control c = b; c != null; c = c.Parent)
                     if (c is TabPage) ((TabControl)c.Parent).SelectedTab = (TabPage)c;
                 ((Button)b).PerformClick();
+                if (then != null) then();
             });
         }
 
@@ -130,10 +131,10 @@ namespace Nanoflash3.Tests
         }
 
         /// <summary>Clicks a start button and waits until the worker is done; returns the log it wrote.</summary>
-        public string Run(string button, int timeoutMs = 60000)
+        public string Run(string button, int timeoutMs = 60000, Action then = null)
         {
             Ui(() => Get<TextBox>("textBox1").Text = "");
-            Click(button);
+            Click(button, then);
             var watch = Stopwatch.StartNew();
             while (Ui(() => Get<System.ComponentModel.BackgroundWorker>("backgroundWorker1").IsBusy))
             {

@@ -82,6 +82,14 @@ namespace Nanoflash3.Tests
                 Assert.Contains("**SUCCESS**", Keychange("key32.bin", "radioButtonBothKeys"));
                 Assert.Equal(key32.Skip(16), device.Key2);
                 Assert.Equal(key32.Take(16), device.Key1);
+
+                // A master key chosen on the USB dongle, then a keychange through the same keychanger.
+                ui.PickPort("button10", "comboBoxKcPort2", DonglePort);
+                ui.Text("comboBoxIndex", "0");
+                Assert.Contains("**SUCCESS**", ui.Run("buttonMasterStart"));
+                var api = ui.Get<NanoDll.NanoAPI>("nanoDll");
+                Assert.True(api.StartKeychangeProcess(3, key16), api.ErrorString);
+                Assert.Equal(key16, device.Key1);
             }
             Directory.Delete("K:", true);
         }
@@ -112,7 +120,10 @@ namespace Nanoflash3.Tests
         public void MasterKeySelection()
         {
             ui.PickPort("button10", "comboBoxKcPort2", DonglePort);
+            ui.Text("comboBoxIndex", "x");
+            Assert.ThrowsAny<Exception>(() => ui.Click("buttonMasterStart"));
             ui.Text("comboBoxIndex", "7");
+            dongle.DelayMs = 1000; // within the Timing tab's receive timeout of 2000 ms
             Assert.Contains("**SUCCESS**", ui.Run("buttonMasterStart"));
             Assert.Equal(7, dongle.MasterKeyIndex);
         }

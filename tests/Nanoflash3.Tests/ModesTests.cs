@@ -165,6 +165,7 @@ namespace Nanoflash3.Tests
         {
             string file = Path.Combine(dir, "settings");
             var text = new TextBox { Name = "t", Text = "a=b" };
+            var lines = new TextBox { Name = "ml", Multiline = true, Text = "one\r\ntwo=2 C:\\new" };
             var check = new CheckBox { Name = "c", Checked = true };
             var combo = new ComboBox { Name = "co" };
             combo.Items.AddRange(new object[] { "125", "500" });
@@ -179,14 +180,17 @@ namespace Nanoflash3.Tests
             list.SelectedIndex = 2;
             var dialog = new OpenFileDialog { InitialDirectory = "/tmp/fw" };
             var panel = new Panel { Name = "p", Visible = false };
+            var hidden = new Panel { Visible = false };
+            var inner = new Panel { Name = "in" }; // shown, inside a hidden parent
+            hidden.Controls.Add(inner);
             var settings = new UserSettings();
             settings.AddParameter(text); settings.AddParameter(check); settings.AddParameter(combo); settings.AddParameter(radio);
             settings.AddParameter(tabs); settings.AddParameter(masked); settings.AddParameter(list); settings.AddParameter(dialog, "dialog");
-            settings.AddParameter(panel);
+            settings.AddParameter(panel); settings.AddParameter(lines); settings.AddParameter(inner);
             settings.Save(file);
 
             text.Text = ""; check.Checked = false; combo.SelectedIndex = 0; radio.Checked = false; tabs.SelectedIndex = 0;
-            masked.Text = ""; list.SelectedIndex = 0; dialog.InitialDirectory = ""; panel.Visible = true;
+            masked.Text = ""; list.SelectedIndex = 0; dialog.InitialDirectory = ""; panel.Visible = true; lines.Text = "";
             settings.Load(file);
             Assert.Equal("a=b", text.Text);
             Assert.True(check.Checked);
@@ -197,6 +201,9 @@ namespace Nanoflash3.Tests
             Assert.Equal(2, list.SelectedIndex);
             Assert.Equal("/tmp/fw", dialog.InitialDirectory);
             Assert.False(panel.Visible);
+            Assert.Equal("one\r\ntwo=2 C:\\new", lines.Text);
+            hidden.Visible = true;
+            Assert.True(inner.Visible);
         }
 
         [Fact]

@@ -82,7 +82,7 @@ namespace Lanbenia
                     // the next attempt to start clean.
                     this.InterruptThread(false);
                     this.mHardware.Close();
-                    throw new LanbeniaException("interrupted by user", LanbeniaException.ExceptionCause.Unspecified);
+                    throw new LanbeniaException("interrupted by user", LanbeniaException.ExceptionCause.Interrupted);
                 } 
 
                 try

@@ -237,6 +237,7 @@ namespace Lanbenia
 
             proc.StartInfo = pStartInfo;
             proc.Start();
+            proc.Dispose();
         }
 
         public override void SkipInnerLayerForKeychange()

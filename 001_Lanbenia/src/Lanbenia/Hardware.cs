@@ -210,7 +210,7 @@ namespace Lanbenia
 					Log("interrupted", Logger.DEBUG);
 					InterruptThread(false);
 					Close();
-                    throw new LanbeniaException("interrupted by user", LanbeniaException.ExceptionCause.Unspecified);
+                    throw new LanbeniaException("interrupted by user", LanbeniaException.ExceptionCause.Interrupted);
 				}
 
 				try

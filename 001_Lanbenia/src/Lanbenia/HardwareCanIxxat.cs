@@ -34,9 +34,9 @@ namespace Lanbenia
 		ICanMessageWriter mWriter = null;
 		ICanMessageReader mReader = null;
 		/// <summary>
-		/// This field is static, so all instances share one event. Each InitSocket replaces it.
+		/// Each instance has its own event, assigned to its reader by InitSocket.
 		/// </summary>
-		static AutoResetEvent mRxEvent;
+		AutoResetEvent mRxEvent;
 		#endregion
 		#endregion
 		#endregion
@@ -76,12 +76,13 @@ namespace Lanbenia
             DisposeVciObject(mCanChn);
             DisposeVciObject(mCanCtl);
             DisposeVciObject(mDevice);
+            DisposeVciObject(mRxEvent);
         }
         /// <summary>
         /// Waits for one frame from this node and skips any other frames. After each skipped frame,
         /// the wait shrinks by the elapsed time plus 1 ms. With timeout 2000 and a stray frame
-        /// after 300 ms, the next wait is 1699 ms. The method throws InputBufferEmpty when the wait
-        /// runs out.
+        /// after 300 ms, the next wait is 1699 ms. A frame already waiting in the FIFO is read
+        /// without waiting. The method throws InputBufferEmpty when the wait runs out.
         /// </summary>
         List<byte> IReceive(uint timeout)
         {
@@ -98,11 +99,12 @@ namespace Lanbenia
                 stopwatch.Start();
                 timeoutExpired = false;
                 refreshTime = false;
-                if (mRxEvent.WaitOne(Convert.ToInt32(timeout), false))
+                CanMessage canmsg;
+                // The event is reset first, so a signal for a frame read earlier does not end the wait.
+                mRxEvent.Reset();
+                if (mReader.ReadMessage(out canmsg) || (mRxEvent.WaitOne(Convert.ToInt32(timeout), false) && mReader.ReadMessage(out canmsg)))
                 {
                     stopwatch.Stop();
-                    CanMessage canmsg;
-                    mReader.ReadMessage(out canmsg);
                     // Frames above 0x780 are logged as the adapter's startup node-ID and skipped.
                     if (canmsg.Identifier > 0x780)
                     {
@@ -179,10 +181,10 @@ namespace Lanbenia
         }
         protected override void MySend(List<byte> data)
         {
-            // 4 bytes form the identifier and the rest, 0 to 11 bytes, is the data.
-            if (!(data.Count >= 4 && data.Count <= 15))
+            // 4 bytes form the identifier and the rest, 0 to 8 bytes, is the data.
+            if (!(data.Count >= 4 && data.Count <= 12))
             {
-                throw new LanbeniaException("data to send must contain at least 4 Byte and not more than 15 Byte, but data currently contains " + data.Count + " Byte", LanbeniaException.ExceptionCause.Unspecified);
+                throw new LanbeniaException("data to send must contain at least 4 Byte and not more than 12 Byte, but data currently contains " + data.Count + " Byte", LanbeniaException.ExceptionCause.Unspecified);
             }
             
             CanMessage canmsg = new CanMessage();
@@ -246,8 +248,9 @@ namespace Lanbenia
 		}
 		string getSerial(IVciDevice device)
 		{
-			string sn = device.UniqueHardwareId as string;
-			return sn.Replace(new string('\0', 1), string.Empty);
+			object id = device.UniqueHardwareId;
+			string sn = id as string;
+			return sn != null ? sn.Replace(new string('\0', 1), string.Empty) : GetSerialNumberText(ref id);
 		}
 		IVciDevice findVciDevice(IVciDeviceManager deviceManager)
 		{
@@ -369,8 +372,8 @@ namespace Lanbenia
                 mCanChn.Initialize(1024, 128, false);
 
                 mReader = mCanChn.GetMessageReader();
-                // Threshold 1 signals the event for every message, which matches IReceive reading
-                // one message per signal.
+                // Threshold 1 signals the event for every message; IReceive reads what has
+                // arrived before it waits.
                 mReader.Threshold = 1;
                 mRxEvent = new AutoResetEvent(false);
                 mReader.AssignEvent(mRxEvent);

@@ -87,6 +87,9 @@ namespace Lanbenia
       catch (Exception e)
       {
         Console.Error.WriteLine("Got exception " + e);
+        // The socket and a just created ARP entry are released, as MyClose would not run.
+        if (m_UdpClient != null) m_UdpClient.Close();
+        RemoveFakeArpEntry();
         throw new LanbeniaException(e.Message, LanbeniaException.ExceptionCause.Unspecified);
       }
     }

@@ -161,8 +161,8 @@ namespace Lanbenia
         IntPtr buffer = IntPtr.Zero;
         try
         {
-          // The buffer comes from AllocCoTaskMem but is released with FreeMibTable in the finally
-          // block.
+          // The buffer comes from AllocCoTaskMem and is released with FreeCoTaskMem in the
+          // finally block.
           buffer = Marshal.AllocCoTaskMem(bytesNeeded);
           result = GetIpNetTable(buffer, ref bytesNeeded, false);
           if (result != 0)
@@ -199,7 +199,7 @@ namespace Lanbenia
         }
         finally
         {
-          FreeMibTable(buffer);
+          Marshal.FreeCoTaskMem(buffer);
         }
       }
 

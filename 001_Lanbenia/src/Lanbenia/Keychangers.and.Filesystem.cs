@@ -176,9 +176,9 @@ namespace Lanbenia
                 // 1 and minor 4. Two-digit parts or a missing dot make this throw.
                 int major = Convert.ToInt32((version.Split('.'))[0]);
                 int minor = Convert.ToInt32((version.Split('.'))[1]);
-                // Minor is compared on its own, so 1.4 and 0.3 read offset 32 while 1.5 and 2.0
-                // read offset 16.
-                if (major <= 1 && minor <= 4)
+                // Versions up to 1.4, such as 0.9 and 1.4, read offset 32, while 1.5 and 2.0 read
+                // offset 16.
+                if (major < 1 || (major == 1 && minor <= 4))
                 {
                     returnString = GetStringFromInfoBin(usbDrive, 32);
                 }

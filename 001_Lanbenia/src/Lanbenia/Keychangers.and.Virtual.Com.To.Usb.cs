@@ -64,8 +64,10 @@ namespace Lanbenia
 
         protected override List<byte> MyReceive()
         {
-			// Waits 100 ms and then drains only what has arrived; a reply longer than that
-			// interval is split across receives.
+			// Waits up to receiveTimeout for the reply to begin, then 100 ms more, and drains only
+			// what has arrived; a reply longer than that interval is split across receives.
+			for (int waited = 0; mSerialPort.BytesToRead == 0 && waited < receiveTimeout; waited += 10)
+				Thread.Sleep(10);
 			Thread.Sleep(100);
             int bytesToRead = mSerialPort.BytesToRead;
             if (bytesToRead > 0)

@@ -254,13 +254,11 @@ namespace Lanbenia
 
         public override void SelectMasterKey(ushort masterKeyNr)
         {
-            // Master-key selection needs the standard internal layer, so a new stack replaces
-            // mStack. Later Keychange calls then set parameters on that stack by the mass-storage
-            // layer's name.
+            // Master-key selection needs the standard internal layer, so it runs on a stack of its
+            // own. mStack keeps the mass-storage layer that Keychange sets by name.
             Stack stack = new Stack(2, mHardware);
             stack.AddLayer(new LayerComToSpi(0), 0);
             stack.AddLayer(new LayerLanbeniaIntern(1), 1);
-            mStack = (Stack)AddModule(stack);
             stack.SetLayerParameters(LayerLanbeniaIntern.LAYER_NAME, LayerLanbeniaIntern.CONFIG_IS_ENCRYPTED, "false");
             stack.SetLayerParameters(LayerLanbeniaIntern.LAYER_NAME, LayerLanbeniaIntern.CONFIG_VERSION, bootloaderProtocolVersion.ToString());
             stack.SetLayerParameters(LayerLanbeniaIntern.LAYER_NAME, LayerLanbeniaIntern.CONFIG_COMMAND, 0xC8BA.ToString());

@@ -209,10 +209,10 @@ namespace Lanbenia
 						data1[i] = (byte)data[data.Count - 1 - i];
 					data = new List<byte>(data1);
 	
-					// The entry length must be 7 or less before it is used here. Above 4 it would
+					// The entry length must be 4 or less before it is used here. Above 4 it would
 					// make 4 minus length negative in the command byte.
-					if (Convert.ToByte(layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_ENTRY_LENGTH)) > 7)
-						throw new LanbeniaException("entry length is " + Convert.ToByte(layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_ENTRY_LENGTH)) + " but should be less than 8", LanbeniaException.ExceptionCause.Unspecified);
+					if (Convert.ToByte(layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_ENTRY_LENGTH)) > 4)
+						throw new LanbeniaException("entry length is " + Convert.ToByte(layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_ENTRY_LENGTH)) + " but should be less than 5", LanbeniaException.ExceptionCause.Unspecified);
 
 
 					// The identifier is the configured message id plus the node id, so 0x600 + 5
@@ -335,7 +335,7 @@ namespace Lanbenia
 				{
 					Log("Request Type= download segment", Logger.LAYER);
 					// A segment frame has room for 7 data bytes after the command byte.
-					if(data.Count > 8) throw new LanbeniaException("data length is " + data.Count + " but should be less than 9", LanbeniaException.ExceptionCause.Unspecified);
+					if(data.Count > 7) throw new LanbeniaException("data length is " + data.Count + " but should be less than 8", LanbeniaException.ExceptionCause.Unspecified);
 
 					UInt32 ModifiedMessageId = Convert.ToUInt32(layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_MESSAGE_ID)) + Convert.ToUInt32(layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_NODE_ID));
 					byte requestType = 0;

@@ -99,7 +99,7 @@ namespace Lanbenia
 
         override protected void RemoveData(ref List<byte> data, ref LayerAttributes[] stackAttributes)
         {
-            if (data.Count < 1)
+            if (data.Count < 8)
             {
                 throw new LanbeniaException("data length is only " + data.Count + " which is impossible for a header to fit in");
             }

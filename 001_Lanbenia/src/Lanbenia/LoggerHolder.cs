@@ -42,9 +42,9 @@ namespace Lanbenia
 
                     if (log.createTimestamps == true)
                     {
-                        // DateTime.Now is read once per field, so a timestamp taken across a
-                        // second boundary can mix two different times.
-                        timestamp += DateTime.Now.Hour.ToString("D2") + ":" + DateTime.Now.Minute.ToString("D2") + ":" + DateTime.Now.Second.ToString("D2") + ":" + DateTime.Now.Millisecond.ToString("D3") + " ";
+                        // DateTime.Now is read once, so every field comes from the same instant.
+                        DateTime now = DateTime.Now;
+                        timestamp += now.Hour.ToString("D2") + ":" + now.Minute.ToString("D2") + ":" + now.Second.ToString("D2") + ":" + now.Millisecond.ToString("D3") + " ";
                     }
 
                     if (log.createLogLevelInformation == true)

@@ -170,10 +170,11 @@ namespace Lanbenia
                 }
                 if (!this.mSuperModule.mBootloader.CheckIfInBootloaderMode())
                 {
-                    // Without permission to switch from firmware, this returns false without
-                    // recording an error message.
+                    // Without permission to switch from firmware, this closes the connection and
+                    // returns false without recording an error message.
                     if (!allowSwitchFromFirmware)
                     {
+                        this.mSuperModule.mBootloader.mHardware.Close();
                         return false;
                     }
                     if (!this.IsFirmwareCreated() || !this.IsFirmwareConfigured())
@@ -558,6 +559,10 @@ namespace Lanbenia
                 sourceArray[i] = 0x20;
             }
             // Data must be no longer than 28 bytes for the index to stay inside the field.
+            if (data.Length > sourceArray.Length)
+            {
+                return this.ExceptionHandler(new LanbeniaException("serial is longer than 28 bytes", LanbeniaException.ExceptionCause.Unspecified));
+            }
             for (int j = 0; j < data.Length; j++)
             {
                 sourceArray[(sourceArray.Length - data.Length) + j] = data[j];
@@ -1007,7 +1012,8 @@ namespace Lanbenia
         /// <summary>
         /// Caches success. Once firmware mode has been confirmed, later OD calls skip the
         /// controller check until BootloaderConnect clears the flag. Passing false skips the live
-        /// check but still requires the firmware to be created and configured.
+        /// check but still requires the firmware to be created and configured; that success is not
+        /// cached.
         /// </summary>
         public bool IsFirmwareFullyConfigured(bool checkIfControllerIsInFirmwareMode = true)
         {
@@ -1019,7 +1025,7 @@ namespace Lanbenia
             {
                 return false;
             }
-            this.mIsFirmwareFullyConfigured = true;
+            this.mIsFirmwareFullyConfigured = checkIfControllerIsInFirmwareMode;
             return true;
         }
 

@@ -107,6 +107,7 @@ namespace Lanbenia
                         }
                         return;
                     }
+                    throw;
                 }
             }
 

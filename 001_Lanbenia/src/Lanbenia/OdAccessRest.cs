@@ -285,12 +285,12 @@ namespace Lanbenia
       string returnMessage = Encoding.ASCII.GetString(receiveBytes, 0, myBytesReceived);
 
       // A very short first read is treated as a partial answer: one more read after 200 ms
-      // replaces it rather than appending.
+      // is appended to it.
       if (returnMessage.Length < 16)
       {
         System.Threading.Thread.Sleep(200);
         myBytesReceived = socket.Receive(receiveBytes);
-        returnMessage = Encoding.ASCII.GetString(receiveBytes, 0, myBytesReceived);
+        returnMessage += Encoding.ASCII.GetString(receiveBytes, 0, myBytesReceived);
       }
       // Only this exact HTTP/1.0 status line is accepted; an HTTP/1.1 reply counts as failure.
       // Fewer than 15 characters throws in Substring.

@@ -755,8 +755,8 @@ namespace Nanoflash3
                     w.Write(this.textBoxSendAnyToKC.Text);
                 }
                 data = ReadFile("tmp_147558742.txt", -1, 0, true);
-                if (data == null) { textBox1.Text = "invalid input"; return; }
                 File.Delete("tmp_147558742.txt");
+                if (data == null) { textBox1.Text += "invalid input\r\n"; return; }
             } else {
                 data = ReadFile(textBoxSendAnyToKC.Text, -1, 0, true);
                 if (data == null) {

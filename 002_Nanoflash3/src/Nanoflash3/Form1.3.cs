@@ -111,10 +111,16 @@ namespace Nanoflash3
 			}
 			catch (Lanbenia.LanbeniaException exc)
 			{
-				// Only LanbeniaException is turned into "fail". The completed handler then reads
+				// A LanbeniaException is turned into "fail". The completed handler then reads
 				// the kept exception for its message and stack.
 				backgroundWorkerResult = "fail";
 				exception = exc;
+			}
+			catch (Exception exc)
+			{
+				// Any other failure, such as text that is not a number, also ends in "fail".
+				backgroundWorkerResult = "fail";
+				exception = new Lanbenia.LanbeniaException(exc.Message);
 			}
 		}
 
@@ -180,9 +186,8 @@ namespace Nanoflash3
 				if (backgroundWorkerArguments.Contains("StartNanoIP"))
 				{
 					string currentIpAddress = getIpAddressCurrent();
-					if (currentIpAddress == null)
-						return;
-					Process.Start("http://" + currentIpAddress);
+					if (currentIpAddress != null)
+						Process.Start("http://" + currentIpAddress);
 				}
 
 			}
@@ -308,12 +313,13 @@ namespace Nanoflash3
 		{
 			if (!InitializeDll(null, null, null, null, null))
 				return;
+			// The index and the keychanger are set up on the UI thread before the buttons are
+			// disabled, so a failure here leaves them usable.
+			byte index = Convert.ToByte(comboBoxIndex.Text);
+			InitKeychanger(comboBoxKcPort2.Text, blConnectionType == "FAT" ? (Lanbenia.BootloaderBus.FileSystem) : (Lanbenia.BootloaderBus.CanIxxat));
 			DisableStartButtons();
 			buttonMasterStop.Enabled = true;
-			// The keychanger is set up on the UI thread before the worker starts the key
-			// selection.
-			InitKeychanger(comboBoxKcPort2.Text, blConnectionType == "FAT" ? (Lanbenia.BootloaderBus.FileSystem) : (Lanbenia.BootloaderBus.CanIxxat));
-			backgroundWorkerArguments.Add("index", Convert.ToByte(comboBoxIndex.Text));
+			backgroundWorkerArguments.Add("index", index);
 			backgroundWorker1.RunWorkerAsync("selectKey");
 		}
 
@@ -803,13 +809,15 @@ namespace Nanoflash3
 		{
 			if (!InitializeDll(null, null, null, null, null))
 				return;
+			// Index and subindex are typed as hex, so "6040" is 0x6040. Bad text throws here on
+			// the UI thread, before the buttons are disabled and the worker starts.
+			ushort index = Convert.ToUInt16(textBoxIndex.Text, 16);
+			byte subindex = Convert.ToByte(textBoxSubindex.Text, 16);
 			textBoxReadout.Text = "";
 			DisableStartButtons();
 			button15.Enabled = true;
-			// Index and subindex are typed as hex, so "6040" is 0x6040. Bad text throws here on
-			// the UI thread, before the worker starts.
-			backgroundWorkerArguments.Add("index", Convert.ToUInt16(textBoxIndex.Text, 16));
-			backgroundWorkerArguments.Add("subindex", Convert.ToByte(textBoxSubindex.Text, 16));
+			backgroundWorkerArguments.Add("index", index);
+			backgroundWorkerArguments.Add("subindex", subindex);
 			backgroundWorkerArguments.Add("odRead", "");
 			backgroundWorker1.RunWorkerAsync("odRead");
 		}
@@ -818,10 +826,12 @@ namespace Nanoflash3
 		{
 			if (!InitializeDll(null, null, null, null, null))
 				return;
+			ushort index = Convert.ToUInt16(textBoxIndex.Text, 16);
+			byte subindex = Convert.ToByte(textBoxSubindex.Text, 16);
 			DisableStartButtons();
 			button15.Enabled = true;
-			backgroundWorkerArguments.Add("index", Convert.ToUInt16(textBoxIndex.Text, 16));
-			backgroundWorkerArguments.Add("subindex", Convert.ToByte(textBoxSubindex.Text, 16));
+			backgroundWorkerArguments.Add("index", index);
+			backgroundWorkerArguments.Add("subindex", subindex);
 			// The value is passed as text and converted to Int64 on the worker thread.
 			backgroundWorkerArguments.Add("value", textBoxValue.Text);
 			backgroundWorker1.RunWorkerAsync("odWrite");
@@ -838,11 +848,13 @@ namespace Nanoflash3
 		{
 			if (!InitializeDll(null, null, null, null, null))
 				return;
+			ushort index = Convert.ToUInt16(textBoxIndex.Text, 16);
+			byte subindex = Convert.ToByte(textBoxSubindex.Text, 16);
 			DisableStartButtons();
 			button15.Enabled = true;
 			textBoxReadout.Text = "";
-			backgroundWorkerArguments.Add("index", Convert.ToUInt16(textBoxIndex.Text, 16));
-			backgroundWorkerArguments.Add("subindex", Convert.ToByte(textBoxSubindex.Text, 16));
+			backgroundWorkerArguments.Add("index", index);
+			backgroundWorkerArguments.Add("subindex", subindex);
 			backgroundWorkerArguments.Add("odRead", "");
 			backgroundWorker1.RunWorkerAsync("odReadString");
 		}

@@ -29,20 +29,22 @@ namespace Nanoflash3
         {
             try
             {
-                StreamReader sr = new StreamReader(File.OpenRead(file));
-                List<List<String>> csv = new List<List<string>>();
-                while (!sr.EndOfStream)
+                using (StreamReader sr = new StreamReader(File.OpenRead(file)))
                 {
-                    String primString = sr.ReadLine();
-                    // Split keeps empty fields, so "a;;b" still gives three fields and the column
-                    // positions stay aligned.
-                    String[] line = primString.Split(seperator);
-                    for (int i = 0; i < line.Length; i++)
-                        csv.Add(new List<string>());
-                    for (int i = 0; i < line.Length; i++)
-                        csv[i].Add(line[i]);
+                    List<List<String>> csv = new List<List<string>>();
+                    while (!sr.EndOfStream)
+                    {
+                        String primString = sr.ReadLine();
+                        // Split keeps empty fields, so "a;;b" still gives three fields and the column
+                        // positions stay aligned.
+                        String[] line = primString.Split(seperator);
+                        for (int i = 0; i < line.Length; i++)
+                            csv.Add(new List<string>());
+                        for (int i = 0; i < line.Length; i++)
+                            csv[i].Add(line[i]);
+                    }
+                    return csv;
                 }
-                return csv;
             }
             catch (Exception e)
             {
