@@ -56,8 +56,6 @@ class UserSettings
     // methods
     private void CreateUniqueName(ref string parameterName, ushort suffix = 1)
     {
-        // '=' is replaced before the names are compared, as it is in the name kept.
-        parameterName = parameterName.Replace('=', '_');
         bool isDouble = false;
         for (int i = 0; i < mTextbox.Count; i++)
             if (mTextboxName[i] == parameterName)
@@ -108,9 +106,9 @@ class UserSettings
     {
         // An empty parameterName falls back to the control's Name.
         string _parameterName = (parameterName != "") ? parameterName : textbox.Name;
-        CreateUniqueName(ref _parameterName, 1);
         // '=' separates name and value in the file, so it must not appear in a name.
         _parameterName = _parameterName.Replace('=', '_');
+        CreateUniqueName(ref _parameterName, 1);
         mTextboxName.Add(_parameterName);
         mTextboxId.Add(parameterCount);
         mTextbox.Add(textbox);
@@ -120,8 +118,8 @@ class UserSettings
     public void AddParameter(CheckBox checkbox, string parameterName = "")
     {
         string _parameterName = (parameterName != "") ? parameterName : checkbox.Name;
-        CreateUniqueName(ref _parameterName, 1);
         _parameterName = _parameterName.Replace('=', '_');
+        CreateUniqueName(ref _parameterName, 1);
         mCheckboxName.Add(_parameterName);
         mCheckboxId.Add(parameterCount);
         mCheckbox.Add(checkbox);
@@ -131,8 +129,8 @@ class UserSettings
     public void AddParameter(ComboBox combobox, string parameterName = "")
     {
         string _parameterName = (parameterName != "") ? parameterName : combobox.Name;
-        CreateUniqueName(ref _parameterName, 1);
         _parameterName = _parameterName.Replace('=', '_');
+        CreateUniqueName(ref _parameterName, 1);
         mComboboxName.Add(_parameterName);
         mComboboxId.Add(parameterCount);
         mCombobox.Add(combobox);
@@ -142,8 +140,8 @@ class UserSettings
     public void AddParameter(RadioButton radiobutton, string parameterName = "")
     {
         string _parameterName = (parameterName != "") ? parameterName : radiobutton.Name;
-        CreateUniqueName(ref _parameterName, 1);
         _parameterName = _parameterName.Replace('=', '_');
+        CreateUniqueName(ref _parameterName, 1);
         mRadiobuttonName.Add(_parameterName);
         mRadiobuttonId.Add(parameterCount);
         mRadiobutton.Add(radiobutton);
@@ -153,8 +151,8 @@ class UserSettings
     public void AddParameter(TabControl tabcontrol, string parameterName = "")
     {
         string _parameterName = (parameterName != "") ? parameterName : tabcontrol.Name;
-        CreateUniqueName(ref _parameterName, 1);
         _parameterName = _parameterName.Replace('=', '_');
+        CreateUniqueName(ref _parameterName, 1);
         mTabcontrolName.Add(_parameterName);
         mTabcontrolId.Add(parameterCount);
         mTabcontrol.Add(tabcontrol);
@@ -164,8 +162,8 @@ class UserSettings
     public void AddParameter(MaskedTextBox maskedTextbox, string parameterName = "")
     {
         string _parameterName = (parameterName != "") ? parameterName : maskedTextbox.Name;
-        CreateUniqueName(ref _parameterName, 1);
         _parameterName = _parameterName.Replace('=', '_');
+        CreateUniqueName(ref _parameterName, 1);
         mMaskedTextboxName.Add(_parameterName);
         mMaskedTextboxId.Add(parameterCount);
         mMaskedTextbox.Add(maskedTextbox);
@@ -175,8 +173,8 @@ class UserSettings
     public void AddParameter(ListBox listbox, string parameterName = "")
     {
         string _parameterName = (parameterName != "") ? parameterName : listbox.Name;
-        CreateUniqueName(ref _parameterName, 1);
         _parameterName = _parameterName.Replace('=', '_');
+        CreateUniqueName(ref _parameterName, 1);
         mListboxName.Add(_parameterName);
         mListboxId.Add(parameterCount);
         mListbox.Add(listbox);
@@ -188,8 +186,8 @@ class UserSettings
         // Dialogs get a fixed default name, so a second unnamed dialog is saved as
         // "openFileDialog(1)".
         string _parameterName = (parameterName != "") ? parameterName : "openFileDialog";
-        CreateUniqueName(ref _parameterName, 1);
         _parameterName = _parameterName.Replace('=', '_');
+        CreateUniqueName(ref _parameterName, 1);
         mOpenFileDialogName.Add(_parameterName);
         mOpenFileDialogId.Add(parameterCount);
         mOpenFileDialog.Add(openFileDialog);
@@ -199,8 +197,8 @@ class UserSettings
     public void AddParameter(Panel panel, string parameterName = "")
     {
         string _parameterName = (parameterName != "") ? parameterName : panel.Name;
-        CreateUniqueName(ref _parameterName, 1);
         _parameterName = _parameterName.Replace('=', '_');
+        CreateUniqueName(ref _parameterName, 1);
         mPanelName.Add(_parameterName);
         mPanelId.Add(parameterCount);
         mPanel.Add(panel);

@@ -249,8 +249,7 @@ namespace Lanbenia
 		string getSerial(IVciDevice device)
 		{
 			object id = device.UniqueHardwareId;
-			string sn = id as string;
-			return sn != null ? sn.Replace(new string('\0', 1), string.Empty) : GetSerialNumberText(ref id);
+			return GetSerialNumberText(ref id);
 		}
 		IVciDevice findVciDevice(IVciDeviceManager deviceManager)
 		{
