@@ -107,24 +107,24 @@ namespace Lanbenia
                 }
                 // Poll for up to 10000 ms, checking every 50 ms; about 200 checks fit in the
                 // window when each check is quick.
-                int num = 0x2710;
-                int num2 = 50;
-                DateTime now = DateTime.Now;
-                bool flag = false;
-                while (!flag && (DateTime.Now.Subtract(now).TotalMilliseconds < num))
+                int timeoutMs = 10000;
+                int pollIntervalMs = 50;
+                DateTime start = DateTime.Now;
+                bool isInBootloaderMode = false;
+                while (!isInBootloaderMode && (DateTime.Now.Subtract(start).TotalMilliseconds < timeoutMs))
                 {
                     // Errors while the controller restarts are expected and are ignored here; only
                     // the final check below decides success.
                     try
                     {
-                        flag = this.mSuperModule.mBootloader.CheckIfInBootloaderMode();
+                        isInBootloaderMode = this.mSuperModule.mBootloader.CheckIfInBootloaderMode();
                     }
                     catch (Exception)
                     {
                     }
-                    if (!flag)
+                    if (!isInBootloaderMode)
                     {
-                        Thread.Sleep(num2);
+                        Thread.Sleep(pollIntervalMs);
                     }
                 }
                 // This is checked once more after the loop, so a timeout surfaces as an exception
@@ -188,7 +188,7 @@ namespace Lanbenia
                     this.mSuperModule.mBootloader.SendMagicCommando();
                     // Wait 2000 ms after restarting via OD so the controller can come up in the
                     // bootloader before the mode check.
-                    Thread.Sleep(0x7d0);
+                    Thread.Sleep(2000);
                 }
                 // The flag is cleared only after a successful switch attempt. An early return
                 // above leaves the cached firmware state unchanged.
@@ -220,9 +220,9 @@ namespace Lanbenia
             this.mSuperModule.Log("trying to get version from bootloader...", Logger.APPLICATION);
             try
             {
-                List<byte> list = this.mSuperModule.mBootloader.GetVersion();
+                List<byte> versionsData = this.mSuperModule.mBootloader.GetVersion();
                 this.mSuperModule.mBootloader.mHardware.Close();
-                return list;
+                return versionsData;
             }
             catch (Exception exception)
             {
@@ -249,12 +249,12 @@ namespace Lanbenia
                 Console.Error.WriteLine("Unable to retrieve information from the bootloader");
                 return 0;
             }
-            uint num = 0;
+            uint productCode = 0;
             for (int i = 0; i < 4; i++)
             {
-                num = (num * 0x100) + bytes[i];
+                productCode = (productCode * 256) + bytes[i];
             }
-            return num;
+            return productCode;
         }
 
         /// <summary>
@@ -272,12 +272,12 @@ namespace Lanbenia
                 Console.Error.WriteLine("Unable to retrieve information from the bootloader");
                 return 0;
             }
-            uint num = 0;
+            uint hardwareVersion = 0;
             for (int i = 4; i < 8; i++)
             {
-                num = (num * 0x100) + bytes[i];
+                hardwareVersion = (hardwareVersion * 256) + bytes[i];
             }
-            return num;
+            return hardwareVersion;
         }
 
         /// <summary>
@@ -294,12 +294,12 @@ namespace Lanbenia
                 Console.Error.WriteLine("Unable to retrieve information from the bootloader");
                 return 0;
             }
-            uint num = 0;
+            uint version = 0;
             for (int i = 8; i < 12; i++)
             {
-                num = (num * 0x100) + bytes[i];
+                version = (version * 256) + bytes[i];
             }
-            return num;
+            return version;
         }
 
         /// <summary>
@@ -318,12 +318,12 @@ namespace Lanbenia
                 Console.Error.WriteLine("Unable to retrieve information from the bootloader");
                 return null;
             }
-            string str = "";
+            string build = "";
             for (int i = 12; (i < bytes.Count) && (bytes[i] != 0); i++)
             {
-                str = str + Convert.ToChar(bytes[i]).ToString();
+                build = build + Convert.ToChar(bytes[i]).ToString();
             }
-            return str;
+            return build;
         }
 
         public bool BootloaderSendContinue()
@@ -454,7 +454,7 @@ namespace Lanbenia
             }
             // The ID is split big-endian, so 0x12345678 becomes 12 34 56 78, matching how
             // BootloaderGetHardwareVersion reassembles it.
-            byte[] data = new byte[] { Convert.ToByte((uint) ((hardwareId >> 0x18) & 0xff)), Convert.ToByte((uint) ((hardwareId >> 0x10) & 0xff)), Convert.ToByte((uint) ((hardwareId >> 8) & 0xff)), Convert.ToByte((uint) (hardwareId & 0xff)) };
+            byte[] data = new byte[] { Convert.ToByte((hardwareId >> 24) & 0xff), Convert.ToByte((hardwareId >> 16) & 0xff), Convert.ToByte((hardwareId >> 8) & 0xff), Convert.ToByte(hardwareId & 0xff) };
             return this.BootloaderWriteHardwareIdToOTP(data, attempt);
         }
 
@@ -472,22 +472,22 @@ namespace Lanbenia
             }
             // Six MAC bytes are stored as two 4-byte words, each padded with 0xFF. AA BB CC DD EE
             // FF becomes AA BB CC FF DD EE FF FF.
-            byte[] destinationArray = new byte[data.Length + 2];
-            Array.Copy(data, 0, destinationArray, 0, 3);
-            destinationArray[3] = 0xff;
-            Array.Copy(data, 3, destinationArray, 4, 3);
-            destinationArray[7] = 0xff;
+            byte[] paddedMac = new byte[data.Length + 2];
+            Array.Copy(data, 0, paddedMac, 0, 3);
+            paddedMac[3] = 0xff;
+            Array.Copy(data, 3, paddedMac, 4, 3);
+            paddedMac[7] = 0xff;
             // The 8-byte MAC slots are at 0x00, 0x08 and 0x60.
             switch (attempt)
             {
                 case 1:
-                    return this.BootloaderWriteToOTP(destinationArray, 0);
+                    return this.BootloaderWriteToOTP(paddedMac, 0);
 
                 case 2:
-                    return this.BootloaderWriteToOTP(destinationArray, 8);
+                    return this.BootloaderWriteToOTP(paddedMac, 8);
 
                 case 3:
-                    return this.BootloaderWriteToOTP(destinationArray, 0x60);
+                    return this.BootloaderWriteToOTP(paddedMac, 0x60);
             }
             this.SetErrorMessage(new LanbeniaException("invalid attempt number, must be 1, 2 or 3", LanbeniaException.ExceptionCause.Unspecified));
             return false;
@@ -517,14 +517,14 @@ namespace Lanbenia
             {
                 return false;
             }
-            // Product code slots: 0x48, 0x50 (decimal 80) and 0x58, each 4 bytes.
+            // Product code slots: 0x48, 0x50 and 0x58, each 4 bytes.
             switch (attempt)
             {
                 case 1:
                     return this.BootloaderWriteToOTP(data, 0x48);
 
                 case 2:
-                    return this.BootloaderWriteToOTP(data, 80);
+                    return this.BootloaderWriteToOTP(data, 0x50);
 
                 case 3:
                     return this.BootloaderWriteToOTP(data, 0x58);
@@ -540,7 +540,7 @@ namespace Lanbenia
                 return false;
             }
             // Split big-endian, like the hardware ID overload.
-            byte[] data = new byte[] { Convert.ToByte((uint) ((productCode >> 0x18) & 0xff)), Convert.ToByte((uint) ((productCode >> 0x10) & 0xff)), Convert.ToByte((uint) ((productCode >> 8) & 0xff)), Convert.ToByte((uint) (productCode & 0xff)) };
+            byte[] data = new byte[] { Convert.ToByte((productCode >> 24) & 0xff), Convert.ToByte((productCode >> 16) & 0xff), Convert.ToByte((productCode >> 8) & 0xff), Convert.ToByte(productCode & 0xff) };
             return this.BootloaderWriteProductCodeToOTP(data, attempt);
         }
 
@@ -553,19 +553,19 @@ namespace Lanbenia
             // The serial field is a fixed 28 bytes prefilled with spaces, and the data is
             // right-aligned. "123" becomes 25 spaces followed by "123". GetSerialNumber trims this
             // padding when reading.
-            byte[] sourceArray = new byte[0x1c];
-            for (int i = 0; i < sourceArray.Length; i++)
+            byte[] serialField = new byte[28];
+            for (int i = 0; i < serialField.Length; i++)
             {
-                sourceArray[i] = 0x20;
+                serialField[i] = 0x20;
             }
             // Data must be no longer than 28 bytes for the index to stay inside the field.
-            if (data.Length > sourceArray.Length)
+            if (data.Length > serialField.Length)
             {
                 return this.ExceptionHandler(new LanbeniaException("serial is longer than 28 bytes", LanbeniaException.ExceptionCause.Unspecified));
             }
             for (int j = 0; j < data.Length; j++)
             {
-                sourceArray[(sourceArray.Length - data.Length) + j] = data[j];
+                serialField[(serialField.Length - data.Length) + j] = data[j];
             }
             // Serial slots are at 0x10, 0x2C and 0x68. 0x10 + 28 = 0x2C and 0x2C + 28 = 0x48, so
             // the first two serial slots sit back to back ahead of the product codes. 0x60 + 8 =
@@ -573,13 +573,13 @@ namespace Lanbenia
             switch (attempt)
             {
                 case 1:
-                    return this.BootloaderWriteToOTP(sourceArray, 0x10);
+                    return this.BootloaderWriteToOTP(serialField, 0x10);
 
                 case 2:
-                    return this.BootloaderWriteToOTP(sourceArray, 0x2c);
+                    return this.BootloaderWriteToOTP(serialField, 0x2c);
 
                 case 3:
-                    return this.BootloaderWriteToOTP(sourceArray, 0x68);
+                    return this.BootloaderWriteToOTP(serialField, 0x68);
             }
             this.SetErrorMessage(new LanbeniaException("invalid attempt number, must be 1, 2 or 3", LanbeniaException.ExceptionCause.Unspecified));
             return false;
@@ -1117,7 +1117,7 @@ namespace Lanbenia
             this.mSuperModule.Log("trying to perform keychange...", Logger.APPLICATION);
             try
             {
-                this.mSuperModule.mKeychanger.Keychange(subCmd, new List<byte>((IEnumerable<byte>) keyData));
+                this.mSuperModule.mKeychanger.Keychange(subCmd, new List<byte>(keyData));
                 this.mSuperModule.mKeychanger.mHardware.Close();
                 this.mSuperModule.mBootloader.mHardware.Close();
             }
@@ -1160,7 +1160,7 @@ namespace Lanbenia
             }
             // This returns null by way of SetErrorMessage, so with exceptions enabled it throws
             // instead.
-            if (key.Length != 0x10)
+            if (key.Length != 16)
             {
                 this.SetErrorMessage(new LanbeniaException("key should be 16 Byte but is " + key.Length + " Byte", LanbeniaException.ExceptionCause.Unspecified));
                 return null;
@@ -1168,12 +1168,12 @@ namespace Lanbenia
             this.mSuperModule.Log("trying to encrypt data...", Logger.APPLICATION);
             try
             {
-                byte[] array = this.mSuperModule.mKeychanger.Encrypt(input, key, ref salt).ToArray<byte>();
+                byte[] encrypted = this.mSuperModule.mKeychanger.Encrypt(input, key, ref salt).ToArray();
                 if (closeKeychangerPortAfterwards)
                 {
                     this.mSuperModule.mKeychanger.mHardware.Close();
                 }
-                return array;
+                return encrypted;
             }
             catch (Exception exception)
             {
@@ -1220,12 +1220,12 @@ namespace Lanbenia
             this.mSuperModule.Log("trying to read array from od...", Logger.APPLICATION);
             try
             {
-                List<byte> list = this.mSuperModule.mFirmware.mOdAccess.OdReadArray(index, subindex);
+                List<byte> data = this.mSuperModule.mFirmware.mOdAccess.OdReadArray(index, subindex);
                 if (closeHardwareAfterwards)
                 {
                     this.mSuperModule.mFirmware.mOdAccess.mHardware.Close();
                 }
-                return list;
+                return data;
             }
             catch (Exception exception)
             {
@@ -1247,12 +1247,12 @@ namespace Lanbenia
             this.mSuperModule.Log("read " + index.ToString("X4") + ":" + subindex.ToString("X2"), Logger.APPLICATION);
             try
             {
-                uint num = this.mSuperModule.mFirmware.mOdAccess.OdRead(index, subindex, 0);
+                uint value = this.mSuperModule.mFirmware.mOdAccess.OdRead(index, subindex, 0);
                 if (closeHardwareAfterwards)
                 {
                     this.mSuperModule.mFirmware.mOdAccess.mHardware.Close();
                 }
-                return num;
+                return value;
             }
             catch (Exception exception)
             {
@@ -1270,12 +1270,12 @@ namespace Lanbenia
             this.mSuperModule.Log("read " + index.ToString("X4") + ":" + subindex.ToString("X2"), Logger.APPLICATION);
             try
             {
-                string str = this.mSuperModule.mFirmware.mOdAccess.OdReadString(index, subindex);
+                string value = this.mSuperModule.mFirmware.mOdAccess.OdReadString(index, subindex);
                 if (closeHardwareAfterwards)
                 {
                     this.mSuperModule.mFirmware.mOdAccess.mHardware.Close();
                 }
-                return str;
+                return value;
             }
             catch (Exception exception)
             {
