@@ -78,7 +78,7 @@ namespace Lanbenia
 			mBootloader.mStack.SetLayerParameters(LayerLanbeniaIntern.LAYER_NAME, LayerLanbeniaIntern.CONFIG_COMMAND, BootloaderFunctions.BL_COMMAND_CONTINUE.ToString());
 
 			List<byte> dataToSend = new List<byte>();
-			List<byte> answerForContinueCommand = this.Send(dataToSend, this.maximalSendingAttemptsBootloader, true, true);
+			this.Send(dataToSend, this.maximalSendingAttemptsBootloader, true, true);
 
 			string deviceStatus = mBootloader.mStack.GetInfo(LayerLanbeniaIntern.LAYER_NAME, LayerLanbeniaIntern.INFO_FIRST4BYTEOFDATA);
 
@@ -97,7 +97,7 @@ namespace Lanbenia
 			mBootloader.mStack.SetLayerParameters(LayerLanbeniaIntern.LAYER_NAME, LayerLanbeniaIntern.CONFIG_COMMAND, BootloaderFunctions.BL_COMMAND_GOTO_BOOTLOADER_MODE.ToString());
 
 			List<byte> dataToSend = new List<byte>();
-			List<byte> answerForMagicCommando = this.Send(dataToSend, maximalAttempts, true, true);
+			this.Send(dataToSend, maximalAttempts, true, true);
 
 			string deviceStatus = mBootloader.mStack.GetInfo(LayerLanbeniaIntern.LAYER_NAME, LayerLanbeniaIntern.INFO_FIRST4BYTEOFDATA);
 
@@ -116,7 +116,7 @@ namespace Lanbenia
 			mBootloader.mStack.SetLayerParameters(LayerLanbeniaIntern.LAYER_NAME, LayerLanbeniaIntern.CONFIG_COMMAND, BootloaderFunctions.BL_COMMAND_DO_RESET.ToString());
 
 			List<byte> dataToSend = new List<byte>();
-			List<byte> answer = this.Send(dataToSend, this.maximalSendingAttemptsBootloader, true, true);
+			this.Send(dataToSend, this.maximalSendingAttemptsBootloader, true, true);
 
 			string deviceStatus = mBootloader.mStack.GetInfo(LayerLanbeniaIntern.LAYER_NAME, LayerLanbeniaIntern.INFO_FIRST4BYTEOFDATA);
 
@@ -168,13 +168,13 @@ namespace Lanbenia
 				dataToSend.Add(8);
 				dataToSend.Add((byte)(this.bootloaderProtocolVersion >> 8));
 				dataToSend.Add((byte)this.bootloaderProtocolVersion);
-				dataToSend.Add(0xDF);
-				dataToSend.Add(0xEB);
+				dataToSend.Add((byte)(BL_COMMAND_ERASE_BLOCK >> 8));
+				dataToSend.Add((byte)(BL_COMMAND_ERASE_BLOCK & 0xFF));
 				dataToSend.Add((byte)(n >> 8));
 				dataToSend.Add((byte)(n & 255));
 
 				try {
-					List<byte> answer = this.Send(dataToSend, this.maximalSendingAttemptsBootloader, true, true); 
+					this.Send(dataToSend, this.maximalSendingAttemptsBootloader, true, true); 
 				} catch (LanbeniaException e) {
 					loadFile.Close();
 					infile.Close();
@@ -196,8 +196,8 @@ namespace Lanbenia
 				dataToSend.Add(8);
 				dataToSend.Add((byte)(this.bootloaderProtocolVersion >> 8));
 				dataToSend.Add((byte)this.bootloaderProtocolVersion);
-				dataToSend.Add(0xDF);
-				dataToSend.Add(0xCC);
+				dataToSend.Add((byte)(BL_COMMAND_WRITE_BLOCK >> 8));
+				dataToSend.Add((byte)(BL_COMMAND_WRITE_BLOCK & 0xFF));
 				dataToSend.Add((byte)((n) >> 8));
 				dataToSend.Add((byte)((n) & 255));
 
@@ -213,7 +213,7 @@ namespace Lanbenia
 				if (written) {
 					//send command 0xDFCC to write the data into flash
 					try {
-						List<byte> answer = this.Send(dataToSend, this.maximalSendingAttemptsBootloader, true, true);
+						this.Send(dataToSend, this.maximalSendingAttemptsBootloader, true, true);
 					} catch (LanbeniaException e) {
 						loadFile.Close();
 						infile.Close();
@@ -247,15 +247,15 @@ namespace Lanbenia
 				throw new LanbeniaException("file " + filename + " not found", LanbeniaException.ExceptionCause.Unspecified);
 			}
 
-			FileStream TextFileSrec = new FileStream(filename, FileMode.Open, FileAccess.Read);
+			FileStream loadFile = new FileStream(filename, FileMode.Open, FileAccess.Read);
 
-			BinaryReader infile = new BinaryReader(TextFileSrec);
+			BinaryReader infile = new BinaryReader(loadFile);
 			infile.Read(readBuffer, 0, 256);
 
 			mBootloader.SetProgressBar(0);
 			do{
 				if (!this.ReadChunk(infile, ref hdr, readBuffer)) {
-					TextFileSrec.Close();
+					loadFile.Close();
 					throw new LanbeniaException("Error in input file. Flash process terminated.", LanbeniaException.ExceptionCause.Unspecified);
 				}
 
@@ -277,9 +277,9 @@ namespace Lanbenia
 					mBootloader.mStack.SetLayerParameters(LayerLanbeniaIntern.LAYER_NAME, LayerLanbeniaIntern.CONFIG_SKIP_LAYER, "true");
 
 					try {
-						List<byte> answer = this.Send(new List<byte>(buffer), this.maximalSendingAttemptsBootloader, true, true);
+						this.Send(new List<byte>(buffer), this.maximalSendingAttemptsBootloader, true, true);
 					} catch (LanbeniaException e) {
-						TextFileSrec.Close();
+						loadFile.Close();
 						throw e;
 					}
 
@@ -288,11 +288,11 @@ namespace Lanbenia
 						try {
 							deviceStatus = mBootloader.mStack.GetInfo(LayerLanbeniaIntern.LAYER_NAME, LayerLanbeniaIntern.INFO_FIRST4BYTEOFDATA);
 						} catch (LanbeniaException e) {
-							TextFileSrec.Close();
+							loadFile.Close();
 							throw e;
 						}
 						if (deviceStatus != "OKAY") {
-							TextFileSrec.Close();
+							loadFile.Close();
 							throw new LanbeniaException("Firmware does not match to Bootloader! (received " + deviceStatus + ")", LanbeniaException.ExceptionCause.Unspecified);
 						}
 					} else if (hdr.command == BootloaderFunctions.BL_COMMAND_CRC_CHECK_WITH_CONSTANT_ANSWER_PROTOCOL_3) {
@@ -300,13 +300,13 @@ namespace Lanbenia
 						try {
 							deviceStatus = mBootloader.mStack.GetInfo(LayerLanbeniaIntern.LAYER_NAME, LayerLanbeniaIntern.INFO_FIRST4BYTEOFDATA);
 						} catch (LanbeniaException e) {
-							TextFileSrec.Close();
+							loadFile.Close();
 							throw e;
 						}
 						if (deviceStatus == "OKAY") {
 							mBootloader.Log("CRC check OK. Flash successfully written", Logger.DEBUG);
 						} else {
-							TextFileSrec.Close();
+							loadFile.Close();
 							throw new LanbeniaException("CRC FAILURE! (received " + deviceStatus + ")", LanbeniaException.ExceptionCause.Unspecified);
 						}
 					} else if (hdr.command == BootloaderFunctions.BL_COMMAND_CHANGE_KEY_PROTOCOL_3) {
@@ -316,11 +316,11 @@ namespace Lanbenia
 						try {
 							deviceStatus = mBootloader.mStack.GetInfo(LayerLanbeniaIntern.LAYER_NAME, LayerLanbeniaIntern.INFO_FIRST4BYTEOFDATA);
 						} catch (LanbeniaException e) {
-							TextFileSrec.Close();
+							loadFile.Close();
 							throw e;
 						}
 						if (deviceStatus != "OKAY") {
-							TextFileSrec.Close();
+							loadFile.Close();
 							throw new LanbeniaException("received " + deviceStatus, LanbeniaException.ExceptionCause.Unspecified);
 						}
 					}
@@ -339,9 +339,9 @@ namespace Lanbenia
 					} 
 					mBootloader.Log(strFirmwareType, Logger.APPLICATION);
 				}
-			} while (TextFileSrec.Position < TextFileSrec.Length);
+			} while (loadFile.Position < loadFile.Length);
 
-			TextFileSrec.Close();
+			loadFile.Close();
 		}
 
 		public void WriteToOTP(List<byte> userdata, ushort otpOffset)
@@ -362,7 +362,7 @@ namespace Lanbenia
 				dataToSend.Add(userdata[i]);
 			}
 
-			List<byte> answer = this.Send(dataToSend, this.maximalSendingAttemptsBootloader, true, true);
+			this.Send(dataToSend, this.maximalSendingAttemptsBootloader, true, true);
 
 			string deviceStatus = mBootloader.mStack.GetInfo(LayerLanbeniaIntern.LAYER_NAME, LayerLanbeniaIntern.INFO_FIRST4BYTEOFDATA);
 
@@ -383,7 +383,7 @@ namespace Lanbenia
 		{
 			mBootloader.Log("assign IP-Address...", Logger.DEBUG);
 
-			IPEndPoint mRemoteEP = new IPEndPoint(IPAddress.Parse(ipAddress), 4711);
+			IPAddress remoteIp = IPAddress.Parse(ipAddress);
 
 			mBootloader.mStack.SetLayerParameters(LayerLanbeniaIntern.LAYER_NAME, LayerLanbeniaIntern.CONFIG_IS_ENCRYPTED, "false");
 			mBootloader.mStack.SetLayerParameters(LayerLanbeniaIntern.LAYER_NAME, LayerLanbeniaIntern.CONFIG_VERSION, this.bootloaderProtocolVersion.ToString());
@@ -391,10 +391,10 @@ namespace Lanbenia
 
 			byte[] dataToSend = new byte[1024];
 			dataToSend[0] = 1; //ip configuration must be 1 everytime
-			dataToSend[1] = mRemoteEP.Address.GetAddressBytes()[0]; //ipAdress
-			dataToSend[2] = mRemoteEP.Address.GetAddressBytes()[1];
-			dataToSend[3] = mRemoteEP.Address.GetAddressBytes()[2]; //Das LSB ist als letztes zu senden
-			dataToSend[4] = mRemoteEP.Address.GetAddressBytes()[3];
+			dataToSend[1] = remoteIp.GetAddressBytes()[0]; //ipAdress
+			dataToSend[2] = remoteIp.GetAddressBytes()[1];
+			dataToSend[3] = remoteIp.GetAddressBytes()[2]; //Das LSB ist als letztes zu senden
+			dataToSend[4] = remoteIp.GetAddressBytes()[3];
 
 			string[] netzmask = netmask.Split('.');
 			dataToSend[5] = Convert.ToByte(netzmask[0]); //netzmask
@@ -408,8 +408,7 @@ namespace Lanbenia
 			dataToSend[11] = Convert.ToByte(gateway[2]);
 			dataToSend[12] = Convert.ToByte(gateway[3]);
 
-			List<byte> dataToSendInList = new List<byte>(dataToSend);
-			List<byte> answer = this.Send(dataToSendInList, this.maximalSendingAttemptsBootloader, true, true);
+			this.Send(new List<byte>(dataToSend), this.maximalSendingAttemptsBootloader, true, true);
 			string deviceStatus = mBootloader.mStack.GetInfo(LayerLanbeniaIntern.LAYER_NAME, LayerLanbeniaIntern.INFO_FIRST4BYTEOFDATA);
 
 			if (deviceStatus != "OKAY") {
@@ -429,10 +428,10 @@ namespace Lanbenia
 
 			ushort result = 0;
 
-			FileStream TextFileSrec = new FileStream(filename, FileMode.Open, FileAccess.Read);
-			BinaryReader infile = new BinaryReader(TextFileSrec);
+			FileStream loadFile = new FileStream(filename, FileMode.Open, FileAccess.Read);
+			BinaryReader infile = new BinaryReader(loadFile);
 
-			FileStream tgfile = null;
+			FileStream extractFile = null;
 			BinaryWriter outfile = null;
 
 			imageOffset = 0;
@@ -441,8 +440,8 @@ namespace Lanbenia
 			if (extract) {
 				uint magicValue = 0x1773342;
 				uint chunkOffset = 0x4000;
-				tgfile = new FileStream("FW1.BIN", FileMode.Create, FileAccess.Write);
-				outfile = new BinaryWriter(tgfile);
+				extractFile = new FileStream("FW1.BIN", FileMode.Create, FileAccess.Write);
+				outfile = new BinaryWriter(extractFile);
 
 				outfile.Write(magicValue);
 				outfile.Write(chunkOffset);
@@ -467,7 +466,7 @@ namespace Lanbenia
 					outfile.Write(buffer, 0, 1024);
 				}
 
-				TextFileSrec.Seek(256, SeekOrigin.Begin);
+				loadFile.Seek(256, SeekOrigin.Begin);
 
 				do {
 					infile.Read(buffer, 0, 8);
@@ -499,9 +498,9 @@ namespace Lanbenia
 						infile.Read(buffer, 0, 1024);
 						result |= 0x0010;
 					} else if (chunkHeaderVersion == 32) {
-						TextFileSrec.Seek(24 + chunkDataLength, SeekOrigin.Current);
+						loadFile.Seek(24 + chunkDataLength, SeekOrigin.Current);
 					} else {
-						TextFileSrec.Seek(chunkDataLength, SeekOrigin.Current);
+						loadFile.Seek(chunkDataLength, SeekOrigin.Current);
 					}
 
 					if (chunkCommand == BootloaderFunctions.BL_COMMAND_DELETE_FILE ||
@@ -514,21 +513,21 @@ namespace Lanbenia
 					}
 
 					buffer[510] = 0;
-				} while (TextFileSrec.Position < TextFileSrec.Length);
+				} while (loadFile.Position < loadFile.Length);
 			}
 
 			if ((buffer[510] == 0x55) && (buffer[511] == 0xAA)) {
-				if ((TextFileSrec.Length - TextFileSrec.Position) % 512 == 0) {
+				if ((loadFile.Length - loadFile.Position) % 512 == 0) {
 					result |= 0x0004;
 				}
-				imageOffset = (uint)TextFileSrec.Position - 1024;
+				imageOffset = (uint)loadFile.Position - 1024;
 			}
 
 			if ((buffer[0] == 0x42) && (buffer[1] == 0x33) && (buffer[2] == 0x77) && (buffer[4] == 0x01)) {
-				if ((TextFileSrec.Length - TextFileSrec.Position) % 512 == 0) {
+				if ((loadFile.Length - loadFile.Position) % 512 == 0) {
 					result |= 0x0004;
 				}
-				imageOffset = (uint)TextFileSrec.Position + 1024;
+				imageOffset = (uint)loadFile.Position + 1024;
 
 				//extract model ID
 				System.Buffer.BlockCopy(buffer, 16, ModelID, 0, 80);
@@ -540,8 +539,8 @@ namespace Lanbenia
 				System.Buffer.BlockCopy(buffer, 176, Customername, 0, 80);
 			}
 
-			TextFileSrec.Close();
-			if (extract) tgfile.Close();
+			loadFile.Close();
+			if (extract) extractFile.Close();
 
 			return result;
 		}
@@ -594,7 +593,7 @@ namespace Lanbenia
 
 		private static int GetHexVal(char hex)
 		{
-			int val = (int)hex;
+			int val = hex;
 			return val - (val < 58 ? 48 : 55);
 		}
 

@@ -30,7 +30,7 @@ namespace Lanbenia
 
 			while (true) {//must be in case of BUSY wait for anwer until okay
 
-				LayerAttributes[] tmp = mBootloader.mStack.GetAllAttributes();
+				LayerAttributes[] savedAttributes = mBootloader.mStack.GetAllAttributes();
 
 				//if resend because of SPI Bootloader busy than Preparation and Lauch Command is already done (no need to do it again)
 				/*
@@ -58,7 +58,7 @@ namespace Lanbenia
 							mBootloader.Log(e.Message, Logger.DEBUG_ERR);
 							mBootloader.Log("retry command", Logger.DEBUG);
 							numberOfAttemptsDone++;
-							mBootloader.mStack.SetAllAttributes(tmp);
+							mBootloader.mStack.SetAllAttributes(savedAttributes);
 							continue;
 						}
 					}
@@ -94,12 +94,12 @@ namespace Lanbenia
 						mBootloader.Log(e.Message, Logger.DEBUG_ERR);
 						mBootloader.Log("retry command", Logger.DEBUG);
 						numberOfAttemptsDone++;
-						mBootloader.mStack.SetAllAttributes(tmp);
+						mBootloader.mStack.SetAllAttributes(savedAttributes);
 						continue;
 					}
 				}
 
-				if ((mBootloader.mStack.GetInfo(LayerLanbeniaIntern.LAYER_NAME, LayerLanbeniaIntern.CONFIG_IS_ENCRYPTED) == "false")) {
+				if ((mBootloader.mStack.GetInfo(LayerLanbeniaIntern.LAYER_NAME, LayerLanbeniaIntern.INFO_IS_ENCRYPTED) == "false")) {
 					string statusCommandReceived = mBootloader.mStack.GetInfo(LayerLanbeniaIntern.LAYER_NAME, LayerLanbeniaIntern.INFO_FIRST4BYTEOFDATA);
 					//if BUSY wait busy time and continue
 					if (statusCommandReceived == "BUSY") {

@@ -62,7 +62,7 @@ namespace Lanbenia
 
         public static int GetHexVal(char hex)
         {
-            int val = (int)hex;
+            int val = hex;
             if ((val > 47 && val < 58) || (val > 64 && val < 71) || (val > 96 && val < 103))
             {
                 // ASCII '0'-'9' subtract 48, 'A'-'F' subtract 55 and 'a'-'f' subtract 87, so 'B'
