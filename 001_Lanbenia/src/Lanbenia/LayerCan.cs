@@ -137,38 +137,38 @@ namespace Lanbenia
 				IsConfigurationExisting(layerAttributes, CONFIG_PROTOCOL_TYPE);
 				IsConfigurationExisting(layerAttributes, CONFIG_NODE_ID);
 				IsConfigurationExisting(layerAttributes, CONFIG_MESSAGE_ID);
-				if (layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_PROTOCOL_TYPE) == PROTOCOLTYPE_SDO.ToString())
+				if (layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_PROTOCOL_TYPE) == PROTOCOLTYPE_SDO)
 				{
 					IsConfigurationExisting(layerAttributes, CONFIG_REQUESTTYPE);
  
-					if (layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_REQUESTTYPE) == REQUESTTYPE_DOWNLOAD_INITIATE.ToString())
+					if (layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_REQUESTTYPE) == REQUESTTYPE_DOWNLOAD_INITIATE)
 					{
 						IsConfigurationExisting(layerAttributes, CONFIG_TRANSFER_TYPE);
 						// A transfer type that is neither expedited nor normal needs no object
 						// keys here, but AddData will reject it.
-						if (layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_TRANSFER_TYPE) == TRANSFER_TYPE_EXPEDITED.ToString())
+						if (layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_TRANSFER_TYPE) == TRANSFER_TYPE_EXPEDITED)
 						{
 							IsConfigurationExisting(layerAttributes, CONFIG_INDEX);
 							IsConfigurationExisting(layerAttributes, CONFIG_SUBINDEX);
 							IsConfigurationExisting(layerAttributes, CONFIG_ENTRY_LENGTH);
 						}
-						else if (layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_TRANSFER_TYPE) == TRANSFER_TYPE_NORMAL.ToString())
+						else if (layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_TRANSFER_TYPE) == TRANSFER_TYPE_NORMAL)
 						{
 							IsConfigurationExisting(layerAttributes, CONFIG_INDEX);
 							IsConfigurationExisting(layerAttributes, CONFIG_SUBINDEX);
 						}
 					}
-					else if (layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_REQUESTTYPE) == REQUESTTYPE_UPLOAD_INITIATE.ToString())
+					else if (layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_REQUESTTYPE) == REQUESTTYPE_UPLOAD_INITIATE)
 					{
 						IsConfigurationExisting(layerAttributes, CONFIG_INDEX);
 						IsConfigurationExisting(layerAttributes, CONFIG_SUBINDEX);
 					}
-                    else if (layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_REQUESTTYPE) == REQUESTTYPE_DOWNLOAD_SEGMENT.ToString())
+                    else if (layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_REQUESTTYPE) == REQUESTTYPE_DOWNLOAD_SEGMENT)
                     {
 						IsConfigurationExisting(layerAttributes, CONFIG_TOGGLE_BIT);
 						IsConfigurationExisting(layerAttributes, CONFIG_LAST_SEGMENT);
                     }
-					else if (layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_REQUESTTYPE) == REQUESTTYPE_UPLOAD_SEGMENT.ToString())
+					else if (layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_REQUESTTYPE) == REQUESTTYPE_UPLOAD_SEGMENT)
 					{
 						IsConfigurationExisting(layerAttributes, CONFIG_TOGGLE_BIT);
 					}
@@ -187,7 +187,7 @@ namespace Lanbenia
 		protected override void AddData(ref List<byte> data, ref LayerAttributes[] stackAttributes)
 		{
 			// LayerId selects this layer's own entry in the attribute stack.
-			LayerAttributes layerAttributes = stackAttributes[(int)LayerId];
+			LayerAttributes layerAttributes = stackAttributes[LayerId];
 			if(layerAttributes.Contains(LayerAttributes.typeConfig, CONFIG_SKIP_LAYER) && layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_SKIP_LAYER) == "true") return;
 			string protType= layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_PROTOCOL_TYPE);
 			string reqType = layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_REQUESTTYPE);
@@ -200,14 +200,14 @@ namespace Lanbenia
 					Log("Request Type= expedited download initiate", Logger.LAYER);
  
 					//mirror the list
-					byte[] data1 = new byte[4];
+					byte[] mirrored = new byte[4];
 					// The value bytes arrive most significant first and are reversed into a fixed
 					// 4-byte buffer, so the frame carries them least significant first. Unused
 					// high positions stay zero. For example, [0x12, 0x34] becomes [0x34, 0x12,
 					// 0x00, 0x00]. At most four input bytes fit this buffer.
-					for (int i = 0; i < (int)data.Count; ++i)
-						data1[i] = (byte)data[data.Count - 1 - i];
-					data = new List<byte>(data1);
+					for (int i = 0; i < data.Count; ++i)
+						mirrored[i] = data[data.Count - 1 - i];
+					data = new List<byte>(mirrored);
 	
 					// The entry length must be 4 or less before it is used here. Above 4 it would
 					// make 4 minus length negative in the command byte.
@@ -350,7 +350,7 @@ namespace Lanbenia
 					requestType |= Convert.ToByte(layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_LAST_SEGMENT));
 
 					//fill with 0
-					for(int i = (int)data.Count + 1; i < 8; ++i)
+					for(int i = data.Count + 1; i < 8; ++i)
 					{
 						data.Add(0x00);
 					}
@@ -377,7 +377,7 @@ namespace Lanbenia
 					requestType |= Convert.ToByte(Convert.ToByte(layerAttributes.Get(LayerAttributes.typeConfig, CONFIG_TOGGLE_BIT)) << 4);
 
 					//fill with 0
-					for (int i = (int)data.Count + 1; i < 8; ++i)
+					for (int i = data.Count + 1; i < 8; ++i)
 					{
 						data.Add(0x00);
 					}
@@ -408,19 +408,19 @@ namespace Lanbenia
 			// The first four bytes are the identifier, most significant byte first, matching the
 			// way AddData writes it.
 			UInt32 data32 = Convert.ToUInt32((data[0] << 24) |(data[1] << 16) | (data[2] << 8) | data[3]);
-			stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_IDENTIFIER, data32.ToString());
+			stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_IDENTIFIER, data32.ToString());
 			Log("identifier= 0x" + data32.ToString("X"), Logger.LAYER);
 			// The message type is reset on every reply, so a boot-up flag from an earlier frame
 			// does not persist.
-			stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_MESSAGE_TYPE, MESSAGETYPE_UNSPECIFIED);
+			stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_MESSAGE_TYPE, MESSAGETYPE_UNSPECIFIED);
 
 			// A boot-up notice arrives on 0x700 plus the node id. It is accepted at any length of
 			// 4 or more bytes, and no further fields are read from it. The subtraction is
 			// unsigned, so an identifier below the node id wraps around and cannot equal 0x700.
-			if(data32 - Convert.ToUInt32(stackAttributes[(int)LayerId].Get(LayerAttributes.typeConfig, CONFIG_NODE_ID)) == 0x700)
+			if(data32 - Convert.ToUInt32(stackAttributes[LayerId].Get(LayerAttributes.typeConfig, CONFIG_NODE_ID)) == 0x700)
 			{
 				Log("Bootup message detected", Logger.LAYER);
-				stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_MESSAGE_TYPE, MESSAGETYPE_BOOTUP);
+				stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_MESSAGE_TYPE, MESSAGETYPE_BOOTUP);
 				return;
 			}
 			else if(data.Count != 12) 
@@ -545,8 +545,8 @@ namespace Lanbenia
 				//download answer
 				Log("server command specifier= " + serverCommandSpecifier + " (initiate download response)", Logger.LAYER);
 				ushort index = Convert.ToUInt16((data[6] << 8) | data[5]);
-				stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_INDEX, index.ToString());
-				stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_SUBINDEX, data[7].ToString());
+				stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_INDEX, index.ToString());
+				stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_SUBINDEX, data[7].ToString());
 				Log("index= 0x" + index.ToString("X2"), Logger.LAYER);
 				Log("subindex= " + data[7], Logger.LAYER);
                 return;
@@ -556,12 +556,12 @@ namespace Lanbenia
 				//upload answer
 				Log("server command specifier= " + serverCommandSpecifier + " (initiate upload response)", Logger.LAYER);
 				ushort index = Convert.ToUInt16((data[6] << 8) | data[5]);
-				stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_INDEX, index.ToString());
-				stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_SUBINDEX, data[7].ToString());
+				stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_INDEX, index.ToString());
+				stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_SUBINDEX, data[7].ToString());
 				byte expedited = Convert.ToByte((data[4] >> 1) & 1);//e : transfer type (0= normal transfer, 1= expedited transfer)
 				byte sizeIndicator = Convert.ToByte((data[4]) & 1);//s : size indicator (0 = data set size is not indicated, 1= data set size is indicated)
                 Log("transferType= " + (expedited == 0 ? "0 (normal)" : "1 (expedited)"), Logger.LAYER);
-                stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_TRANSFER_TYPE, expedited == 0 ? TRANSFER_TYPE_NORMAL:TRANSFER_TYPE_EXPEDITED);
+                stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_TRANSFER_TYPE, expedited == 0 ? TRANSFER_TYPE_NORMAL:TRANSFER_TYPE_EXPEDITED);
 				Log("sizeIndicator= " + (sizeIndicator == 0 ? "0 (not indicated)" : "1 (indicated)"), Logger.LAYER);
 
 				// The length is decoded only when the reply is expedited with its size indicated.
@@ -584,8 +584,8 @@ namespace Lanbenia
 					Log("index= 0x" + index.ToString("X2"), Logger.LAYER);
 					Log("subindex= " + data[7], Logger.LAYER);
 					Log("data= " + value32 + " (= 0x" + value32.ToString("X") + ")", Logger.LAYER);
-					stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_READOUT_VALUE, value32.ToString());
-					stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_ENTRY_LENGTH, length.ToString());
+					stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_READOUT_VALUE, value32.ToString());
+					stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_ENTRY_LENGTH, length.ToString());
 				}
 				else
 				{
@@ -596,7 +596,7 @@ namespace Lanbenia
 					Log("index= 0x" + index.ToString("X2"), Logger.LAYER);
 					Log("subindex= " + data[7], Logger.LAYER);
 					Log("data= " + value32 + " (= 0x" + value32.ToString("X") + ")", Logger.LAYER);
-					stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_READOUT_VALUE, value32.ToString());
+					stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_READOUT_VALUE, value32.ToString());
 				}
 				return;
 			}
@@ -613,21 +613,21 @@ namespace Lanbenia
 				byte toggleBit = Convert.ToByte((data[4] >> 4) & 1);
 				Log("toggle bit= " + toggleBit.ToString(), Logger.LAYER);
 				byte lastSegment = Convert.ToByte((data[4]) & 1);
-				stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_LAST_SEGMENT, lastSegment == 0 ? "false" : "true");
+				stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_LAST_SEGMENT, lastSegment == 0 ? "false" : "true");
 				Log("last segment= " + (lastSegment == 0 ? "false" : "true"), Logger.LAYER);
 
 				//Extract some additional info
 				byte n = Convert.ToByte((data[4] >> 1) & 7);
 				Log("n= " + n, Logger.LAYER);
-				stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_INVALID_DATA, n.ToString());
+				stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_INVALID_DATA, n.ToString());
 				// All seven segment bytes are always stored, padding included.
-				stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_READOUT_1, data[5].ToString());
-				stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_READOUT_2, data[6].ToString());
-				stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_READOUT_3, data[7].ToString());
-				stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_READOUT_4, data[8].ToString());
-				stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_READOUT_5, data[9].ToString());
-				stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_READOUT_6, data[10].ToString());
-				stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_READOUT_7, data[11].ToString());
+				stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_READOUT_1, data[5].ToString());
+				stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_READOUT_2, data[6].ToString());
+				stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_READOUT_3, data[7].ToString());
+				stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_READOUT_4, data[8].ToString());
+				stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_READOUT_5, data[9].ToString());
+				stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_READOUT_6, data[10].ToString());
+				stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_READOUT_7, data[11].ToString());
 				return;
 			}
 		    else throw new LanbeniaException("invalid serverCommandSpecifier \"" + serverCommandSpecifier + "\"", LanbeniaException.ExceptionCause.Unspecified);

@@ -69,7 +69,7 @@ namespace Lanbenia
             // that is why they are subtracted here.
             if (datalength == data.Count - 2)
             {
-                stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_DATALENGTH, datalength.ToString());
+                stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_DATALENGTH, datalength.ToString());
             }
             else
             {

@@ -70,7 +70,7 @@ namespace Lanbenia
     /// </summary>
     protected override void AddData(ref List<byte> data, ref LayerAttributes[] stackAttributes)
     {
-      LayerAttributes myAttributes = stackAttributes[(int)LayerId];
+      LayerAttributes myAttributes = stackAttributes[LayerId];
 
       //Check for skipping the layer
       if (myAttributes.Contains(LayerAttributes.typeConfig, CONFIG_SKIP_LAYER) && myAttributes.Get(LayerAttributes.typeConfig, CONFIG_SKIP_LAYER) == "true")
@@ -132,12 +132,12 @@ namespace Lanbenia
       if (headerSize == 8)
       {
         isEncrypted = false;
-        stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_IS_ENCRYPTED, "false");
+        stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_IS_ENCRYPTED, "false");
       }
       else if (headerSize == 32)
       {
         isEncrypted = true;
-        stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_IS_ENCRYPTED, "true");
+        stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_IS_ENCRYPTED, "true");
       }
       else
       {
@@ -151,7 +151,7 @@ namespace Lanbenia
 
       // save command in info INFO_COMMAND
       UInt16 command = Convert.ToUInt16(data[4] << 8 | data[5]);
-      stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_COMMAND, command.ToString());
+      stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_COMMAND, command.ToString());
 
       // Remove unwanted bytes
       // Get length of Message
@@ -169,7 +169,7 @@ namespace Lanbenia
         // example "0A 1B ...".
         Array.Copy(data.ToArray(), 16, salt, 0, 16);
         string saltAsString = BitConverter.ToString(salt).Replace("-", " ");
-        stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_SALT, saltAsString);
+        stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_SALT, saltAsString);
       }
 
       // remove header data
@@ -191,7 +191,7 @@ namespace Lanbenia
         {
           reserved += Convert.ToChar(data[i]).ToString();
         }
-        stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_FIRST4BYTEOFDATA, reserved);
+        stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_FIRST4BYTEOFDATA, reserved);
       }
     }
 

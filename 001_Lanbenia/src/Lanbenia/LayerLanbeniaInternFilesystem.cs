@@ -23,7 +23,7 @@ namespace Lanbenia
         /// </summary>
         override protected void AddData(ref List<byte> data, ref LayerAttributes[] stackAttributes)
         {
-            LayerAttributes attributes = stackAttributes[(int)LayerId];
+            LayerAttributes attributes = stackAttributes[LayerId];
 
             if (attributes.Contains(LayerAttributes.typeConfig, CONFIG_SKIP_LAYER) && attributes.Get(LayerAttributes.typeConfig, CONFIG_SKIP_LAYER) == "true")
             {

@@ -52,7 +52,7 @@ namespace Lanbenia
 
         override protected void AddData(ref List<byte> data, ref LayerAttributes[] stackAttributes)
         {
-            LayerAttributes attributes = stackAttributes[(int)LayerId];
+            LayerAttributes attributes = stackAttributes[LayerId];
 
             if (attributes.Contains(LayerAttributes.typeConfig, CONFIG_SKIP_LAYER) && attributes.Get(LayerAttributes.typeConfig, CONFIG_SKIP_LAYER) == "true")
             {
@@ -115,11 +115,11 @@ namespace Lanbenia
 
             //check encryption
             string encrypted = (data[1] == 0x80 ? "true" : "false");
-            stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_IS_ENCRYPTED, encrypted);
+            stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_IS_ENCRYPTED, encrypted);
 
             //service command
             UInt16 command = System.Convert.ToUInt16((data[5] << 8) | data[4]);
-            stackAttributes[(int)LayerId].Set(LayerAttributes.typeInfo, INFO_COMMAND, command.ToString());
+            stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_COMMAND, command.ToString());
             
             //payload length
             UInt16 payloadLength = System.Convert.ToUInt16((data[7] << 8) | data[6]);

@@ -117,7 +117,7 @@ namespace Lanbenia
             mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_SUBINDEX, subindex.ToString());
             mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_ENTRY_LENGTH, lengthInByte.ToString());
             mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_NODE_ID, mNodeId.ToString());
-            mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_PROTOCOL_TYPE, LayerCan.PROTOCOLTYPE_SDO.ToString());
+            mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_PROTOCOL_TYPE, LayerCan.PROTOCOLTYPE_SDO);
             mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_REQUESTTYPE, LayerCan.REQUESTTYPE_DOWNLOAD_INITIATE);
             mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_TRANSFER_TYPE, LayerCan.TRANSFER_TYPE_EXPEDITED);
             mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_MESSAGE_ID, 0x600.ToString());// COB-ID
@@ -145,7 +145,7 @@ namespace Lanbenia
             mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_INDEX, index.ToString());
             mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_SUBINDEX, subindex.ToString());
             mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_NODE_ID, mNodeId.ToString());
-            mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_PROTOCOL_TYPE, LayerCan.PROTOCOLTYPE_SDO.ToString());
+            mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_PROTOCOL_TYPE, LayerCan.PROTOCOLTYPE_SDO);
             mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_REQUESTTYPE, LayerCan.REQUESTTYPE_UPLOAD_INITIATE);
             mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_MESSAGE_ID, 0x600.ToString());// COB-ID
             mStack.Send(new List<byte>(), maximalSendingAttemptsOdAccess, true, true);
@@ -200,7 +200,7 @@ namespace Lanbenia
         public override void OdWriteArray(UInt16 index, Byte subindex, List<Byte> data)
         {
             mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_NODE_ID, mNodeId.ToString());
-            mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_PROTOCOL_TYPE, LayerCan.PROTOCOLTYPE_SDO.ToString());
+            mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_PROTOCOL_TYPE, LayerCan.PROTOCOLTYPE_SDO);
             mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_REQUESTTYPE, LayerCan.REQUESTTYPE_DOWNLOAD_INITIATE);
 
             mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_TRANSFER_TYPE, LayerCan.TRANSFER_TYPE_NORMAL);
@@ -226,24 +226,24 @@ namespace Lanbenia
             // only the initiate message.
             for (int i = 0; i < data.Count; i += 7)
             {
-                String len = "0";
-                List<byte> temp_data = new List<byte>();
+                String lastSegment = "0";
+                List<byte> segment = new List<byte>();
                 for (int j = 0; j < 7; j++)
                 {
-                    temp_data.Add(data[i + j]);
+                    segment.Add(data[i + j]);
                     if ((i + j + 1) == data.Count)
                     {
-                        len = "1";
+                        lastSegment = "1";
                         break;
                     }
                 }
                 mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_NODE_ID, mNodeId.ToString());
-                mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_PROTOCOL_TYPE, LayerCan.PROTOCOLTYPE_SDO.ToString());
+                mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_PROTOCOL_TYPE, LayerCan.PROTOCOLTYPE_SDO);
                 mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_REQUESTTYPE, LayerCan.REQUESTTYPE_DOWNLOAD_SEGMENT);
                 mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_MESSAGE_ID, 0x600.ToString());// COB-ID
                 mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_TOGGLE_BIT, toggleBit);
-                mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_LAST_SEGMENT, len);
-                mStack.Send(temp_data, maximalSendingAttemptsOdAccess, true, true);
+                mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_LAST_SEGMENT, lastSegment);
+                mStack.Send(segment, maximalSendingAttemptsOdAccess, true, true);
                 toggleBit = toggleBit == "0" ? "1" : "0";
             }
         }
@@ -259,7 +259,7 @@ namespace Lanbenia
             mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_INDEX, index.ToString());
             mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_SUBINDEX, subindex.ToString());
             mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_NODE_ID, mNodeId.ToString());
-            mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_PROTOCOL_TYPE, LayerCan.PROTOCOLTYPE_SDO.ToString());
+            mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_PROTOCOL_TYPE, LayerCan.PROTOCOLTYPE_SDO);
             mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_REQUESTTYPE, LayerCan.REQUESTTYPE_UPLOAD_INITIATE);
             mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_MESSAGE_ID, 0x600.ToString());// COB-ID
             mStack.Send(new List<byte>(), maximalSendingAttemptsOdAccess, true, true);
@@ -291,7 +291,7 @@ namespace Lanbenia
             do
             {
                 mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_NODE_ID, mNodeId.ToString());
-                mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_PROTOCOL_TYPE, LayerCan.PROTOCOLTYPE_SDO.ToString());
+                mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_PROTOCOL_TYPE, LayerCan.PROTOCOLTYPE_SDO);
                 mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_REQUESTTYPE, LayerCan.REQUESTTYPE_UPLOAD_SEGMENT);
                 mStack.SetLayerParameters(LayerCan.LAYER_NAME, LayerCan.CONFIG_MESSAGE_ID, 0x600.ToString());// COB-ID
 
