@@ -43,9 +43,9 @@ namespace Lanbenia
 
 				File.Copy(filename, dst);
 			}
-			catch (Exception rgh)
+			catch (Exception exception)
 			{
-				throw new LanbeniaException(rgh.Message, LanbeniaException.ExceptionCause.Unspecified);
+				throw new LanbeniaException(exception.Message, LanbeniaException.ExceptionCause.Unspecified);
 			}
 			Log("...VMM uploaded", Logger.DEBUG);
 		}
@@ -56,9 +56,9 @@ namespace Lanbenia
 			{
 				File.Delete(usbPort[0] + ":/VMMCODE.USR");
 			}
-			catch (Exception rgh)
+			catch (Exception exception)
 			{
-				throw new LanbeniaException(rgh.Message, LanbeniaException.ExceptionCause.Unspecified);
+				throw new LanbeniaException(exception.Message, LanbeniaException.ExceptionCause.Unspecified);
 			}
 			Log("...VMM erased. PLEASE RESTART CONTROLLER!", Logger.APPLICATION);
 		}

@@ -98,23 +98,23 @@ namespace Lanbenia
             string LogMsg = "";
             // The TRANSMISSION log gets every byte. The DEBUG log gets at most 16, so a 20-byte
             // frame shows 16 hex values followed by "...".
-            for (uint i = 0; i < Bytes.ToArray().Length; i++)
+            for (int i = 0; i < Bytes.Count; i++)
             {
-                LogMsg += Bytes.ToArray()[i].ToString("X2") + " ";
+                LogMsg += Bytes[i].ToString("X2") + " ";
             }
             Log("Received " + LogMsg, Logger.TRANSMISSION);
 
             // prepare log output
             LogMsg = "";
-            for (uint i = 0; i < Bytes.ToArray().Length && i < 16; i++)
+            for (int i = 0; i < Bytes.Count && i < 16; i++)
             {
-                LogMsg += Bytes.ToArray()[i].ToString("X2") + " ";
+                LogMsg += Bytes[i].ToString("X2") + " ";
             }
             if (Bytes.Count > 16)
             {
                 LogMsg += "...";
             }
-            Log("Received " + Bytes.ToArray().Length.ToString() + " Byte " + LogMsg, Logger.DEBUG);
+            Log("Received " + Bytes.Count.ToString() + " Byte " + LogMsg, Logger.DEBUG);
 
             return Bytes;
         }
@@ -128,24 +128,24 @@ namespace Lanbenia
         {
             // prepare log output
             string LogMsg = "";
-            for (uint i = 0; i < dataToSend.ToArray().Length; i++)
+            for (int i = 0; i < dataToSend.Count; i++)
             {
-                LogMsg += dataToSend.ToArray()[i].ToString("X2") + " ";
+                LogMsg += dataToSend[i].ToString("X2") + " ";
             }
             Log("trying to send " + dataToSend.Count + " Byte: " + LogMsg, Logger.HARDWARE);
             Log("Transmit " + LogMsg, Logger.TRANSMISSION);
 
             // prepare log output
             LogMsg = "";
-            for (uint i = 0; i < dataToSend.ToArray().Length && i < 16; i++)
+            for (int i = 0; i < dataToSend.Count && i < 16; i++)
             {
-                LogMsg += dataToSend.ToArray()[i].ToString("X2") + " ";
+                LogMsg += dataToSend[i].ToString("X2") + " ";
             }
             if (dataToSend.Count > 16)
             {
                 LogMsg += "...";
             }
-            Log("Transmit " + dataToSend.ToArray().Length.ToString() + " Byte " + LogMsg, Logger.DEBUG);
+            Log("Transmit " + dataToSend.Count.ToString() + " Byte " + LogMsg, Logger.DEBUG);
 
             List<byte> response = new List<byte>();
 

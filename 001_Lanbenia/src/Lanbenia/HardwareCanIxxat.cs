@@ -130,7 +130,7 @@ namespace Lanbenia
                     {
                         // Accepts only 0x580 + nodeId, plus 0x700 + nodeId when
                         // bootupMessageIsValid is set. For node 5 that is 0x585 and 0x705.
-                        if (!(canmsg.Identifier != 0x580 + mNodeId) || (bootupMessageIsValid == true && canmsg.Identifier == 0x700 + mNodeId))
+                        if (canmsg.Identifier == 0x580 + mNodeId || (bootupMessageIsValid == true && canmsg.Identifier == 0x700 + mNodeId))
                         {
                             Bytes = new List<byte>();
                             // The identifier is packed most significant byte first, mirroring
@@ -241,10 +241,10 @@ namespace Lanbenia
 		{
 			//Create the default device manager.
 			mDevice = findVciDevice(VciServer.GetDeviceManager());
-            object devSn = mDevice.UniqueHardwareId;
-			string sDevSn = GetSerialNumberText(ref devSn);
+            object hardwareId = mDevice.UniqueHardwareId;
+			string serialNumber = GetSerialNumberText(ref hardwareId);
 			Log("Interface: " + mDevice.Description, Logger.HARDWARE);
-			Log("Serial number: " + sDevSn, Logger.HARDWARE);
+			Log("Serial number: " + serialNumber, Logger.HARDWARE);
 		}
 		string getSerial(IVciDevice device)
 		{
@@ -254,7 +254,6 @@ namespace Lanbenia
 		IVciDevice findVciDevice(IVciDeviceManager deviceManager)
 		{
 			IVciDeviceList deviceList = deviceManager.GetDeviceList();
-			deviceList = deviceManager.GetDeviceList();
 
 			var listItems = new List<IVciDevice>();
 			foreach(var lItem in deviceList)
@@ -307,19 +306,19 @@ namespace Lanbenia
 			//Interface USB-TP 2.1 / USB-to-CAN compact returns the UniqueHardwareId as string.
 			if (serialNumberGuid.GetType() == typeof(Guid))
 			{
-				Guid crSerialNumber = (Guid)serialNumberGuid;
+				Guid guid = (Guid)serialNumberGuid;
 
-				byte[] dummy = crSerialNumber.ToByteArray();
-				if (dummy[0] == 'H' && dummy[1] == 'W')
+				byte[] guidBytes = guid.ToByteArray();
+				if (guidBytes[0] == 'H' && guidBytes[1] == 'W')
 				{
 					strSerialNumber = "";
 					int count = 0;
 					do
 					{
-						if ('\0' == dummy[count]) break;
-						strSerialNumber += (char)dummy[count];
+						if ('\0' == guidBytes[count]) break;
+						strSerialNumber += (char)guidBytes[count];
 						count++;
-					} while (count != dummy.Length);
+					} while (count != guidBytes.Length);
 				}
 				else
 				{
@@ -330,12 +329,12 @@ namespace Lanbenia
 			else
 			{
 				//Interface USB-TP 2.1 / USB-to-CAN compact returns the UniqueHardwareId as string.
-				string help = (string)serialNumberGuid;
-				strSerialNumber = ""; ;
-				for (int i = 0; i < help.Length; i++)
+				string text = (string)serialNumberGuid;
+				strSerialNumber = "";
+				for (int i = 0; i < text.Length; i++)
 				{
-					if ('\0' == help[i]) break;
-					strSerialNumber += help[i];
+					if ('\0' == text[i]) break;
+					strSerialNumber += text[i];
 				}
 			}
 
@@ -346,11 +345,11 @@ namespace Lanbenia
         {
             if (null != obj)
             {
-                IDisposable dsp = obj as IDisposable;
+                IDisposable disposable = obj as IDisposable;
 
-                if (null != dsp)
+                if (null != disposable)
                 {
-                    dsp.Dispose();
+                    disposable.Dispose();
                     obj = null;
                 }
             }

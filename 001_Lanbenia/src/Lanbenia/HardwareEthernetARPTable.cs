@@ -171,11 +171,11 @@ namespace Lanbenia
           }
           // Table layout: a DWORD entry count followed directly by the rows.
           int entryCount = Marshal.ReadInt32(buffer);
-          IntPtr rowPtr = new IntPtr((long)buffer.ToInt64() + Marshal.SizeOf(typeof(int)));
+          IntPtr rowPtr = new IntPtr(buffer.ToInt64() + Marshal.SizeOf(typeof(int)));
           for (int i = 0; i < entryCount; i++)
           {
             PMIB_IPNETROW row = (PMIB_IPNETROW)Marshal.PtrToStructure(
-                new IntPtr((long)rowPtr.ToInt64() + (i * Marshal.SizeOf(typeof(PMIB_IPNETROW)))), typeof(PMIB_IPNETROW));
+                new IntPtr(rowPtr.ToInt64() + (i * Marshal.SizeOf(typeof(PMIB_IPNETROW)))), typeof(PMIB_IPNETROW));
             // dwAddr is in network byte order, so BitConverter's little-endian bytes come out in
             // the right order on x86.
             IPAddress ip = new IPAddress(BitConverter.GetBytes(row.dwAddr));

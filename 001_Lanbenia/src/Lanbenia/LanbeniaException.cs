@@ -50,13 +50,13 @@ namespace Lanbenia
         /// <returns>the same exception, but now as LanbeniaException</returns>
         public static LanbeniaException ConvertToLanbeniaException(System.Exception catchedException)
         {
-            LanbeniaException nano = new LanbeniaException("");
-            nano.mMessage = "Unhandled Exception: " + catchedException.Message;
+            LanbeniaException converted = new LanbeniaException("");
+            converted.mMessage = "Unhandled Exception: " + catchedException.Message;
             // A null trace makes GetStackTrace return the string taken from the foreign exception.
-            nano.mStackTrace = null;
-            nano.mStackTraceString = catchedException.StackTrace;
-            nano.mExceptionCause = ExceptionCause.UnhandledException;
-            return nano;
+            converted.mStackTrace = null;
+            converted.mStackTraceString = catchedException.StackTrace;
+            converted.mExceptionCause = ExceptionCause.UnhandledException;
+            return converted;
         }
 
         /// <summary>

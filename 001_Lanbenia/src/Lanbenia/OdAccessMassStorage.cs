@@ -214,10 +214,10 @@ namespace Lanbenia
         private string FindPd4Cmd()
         {
             //get the location of the current executing application
-            string currentExecXmlPath = Assembly.GetEntryAssembly().Location;
+            string entryAssemblyPath = Assembly.GetEntryAssembly().Location;
 
             //got path up to the dll file
-            DirectoryInfo dr = Directory.GetParent(currentExecXmlPath);
+            DirectoryInfo dr = Directory.GetParent(entryAssemblyPath);
 
             //get full name with start path
             string path = dr.FullName;
