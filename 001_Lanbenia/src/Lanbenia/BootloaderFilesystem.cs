@@ -200,28 +200,27 @@ namespace Lanbenia
         public override List<Byte> GetVersion()
         {
             List<byte> result = new List<byte>();
-            var filepath = @usbPort[0] + ":/info.bin";
+            var filepath = usbPort[0] + ":/info.bin";
 
-            InfoBinInfo iBInfo;
-            iBInfo = InfoBinParser.parse(filepath);           
+            InfoBinInfo info = InfoBinParser.parse(filepath);
 
-            result.Add((byte)((iBInfo.productCode >> 24) & 0xFF));
-            result.Add((byte)((iBInfo.productCode >> 16) & 0xFF));
-            result.Add((byte)((iBInfo.productCode >> 8) & 0xFF));
-            result.Add((byte)(iBInfo.productCode & 0xFF));
+            result.Add((byte)((info.productCode >> 24) & 0xFF));
+            result.Add((byte)((info.productCode >> 16) & 0xFF));
+            result.Add((byte)((info.productCode >> 8) & 0xFF));
+            result.Add((byte)(info.productCode & 0xFF));
 
-            result.Add((byte)((iBInfo.hwRevision >> 24) & 0xFF));
-            result.Add((byte)((iBInfo.hwRevision >> 16) & 0xFF));
-            result.Add((byte)((iBInfo.hwRevision >> 8) & 0xFF));
-            result.Add((byte)(iBInfo.hwRevision & 0xFF));
+            result.Add((byte)((info.hwRevision >> 24) & 0xFF));
+            result.Add((byte)((info.hwRevision >> 16) & 0xFF));
+            result.Add((byte)((info.hwRevision >> 8) & 0xFF));
+            result.Add((byte)(info.hwRevision & 0xFF));
 
             for (int i = 0; i < 4; i++)
             {
                 result.Add(0xFF);
             }
-            foreach (char construct in iBInfo.buildVersion)
+            foreach (char character in info.buildVersion)
             {
-                result.Add((byte)construct);
+                result.Add((byte)character);
             }
             return result;
         }
@@ -248,7 +247,7 @@ namespace Lanbenia
 
         public override List<Byte> Send(List<Byte> dataToSend, Boolean receive, Boolean doDeconstructAnswer)
         {
-            // Addresses layer index 1, while the stack was built with a single layer.
+            // A single sending attempt.
             return mStack.Send(dataToSend, 1, receive, doDeconstructAnswer );
         }
         public override UInt16 GetCommand()
@@ -273,14 +272,14 @@ namespace Lanbenia
         /// </summary>
         public override Boolean CheckIfInBootloaderMode()
         {
-            var filepath = @usbPort[0] + ":/info.bin";
+            var filepath = usbPort[0] + ":/info.bin";
             
             if (!File.Exists(filepath))
             {
                 throw new LanbeniaException("no info.bin found at drive " + usbPort[0], LanbeniaException.ExceptionCause.Unspecified);
             }
 
-            filepath = @usbPort[0] + ":/BOOTMODE.!!!";
+            filepath = usbPort[0] + ":/BOOTMODE.!!!";
 
             if (File.Exists(filepath))
             {

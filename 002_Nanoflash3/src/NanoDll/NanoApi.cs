@@ -182,7 +182,7 @@ namespace NanoDll
             // The bitrate argument is stored under the parameter name "baudrate".
             configBootloader.ReplaceAllParameters("baudrate", bitrate.ToString());
             configBootloader.ReplaceAllParameters("nodeId", nodeId.ToString());
-            configBootloader.ReplaceAllParameters("adapterSerial", adapterSerial.ToString());
+            configBootloader.ReplaceAllParameters("adapterSerial", adapterSerial);
 
             nano.SetBootloaderConfiguration(configBootloader.ToParameterString());
 
@@ -202,7 +202,7 @@ namespace NanoDll
             configFirmware.ReplaceAllParameters("maximalSendingAttemptsOdAccess", maximalSendingAttemptsOdAccess.ToString());
             configFirmware.ReplaceAllParameters("nodeId", nodeId.ToString());
             configFirmware.ReplaceAllParameters("baudrate", bitrate.ToString());
-            configFirmware.ReplaceAllParameters("adapterSerial", adapterSerial.ToString());
+            configFirmware.ReplaceAllParameters("adapterSerial", adapterSerial);
 
             nano.SetFirmwareConfiguration(configFirmware.ToParameterString());
         }
