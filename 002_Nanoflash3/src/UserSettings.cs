@@ -56,36 +56,36 @@ class UserSettings
     // methods
     private void CreateUniqueName(ref string parameterName, ushort suffix = 1)
     {
-        bool isDouble = false;
+        bool isDuplicate = false;
         for (int i = 0; i < mTextbox.Count; i++)
             if (mTextboxName[i] == parameterName)
-                isDouble = true;
+                isDuplicate = true;
         for (int i = 0; i < mCheckbox.Count; i++)
             if (mCheckboxName[i] == parameterName)
-                isDouble = true;
+                isDuplicate = true;
         for (int i = 0; i < mCombobox.Count; i++)
             if (mComboboxName[i] == parameterName)
-                isDouble = true;
+                isDuplicate = true;
         for (int i = 0; i < mRadiobutton.Count; i++)
             if (mRadiobuttonName[i] == parameterName)
-                isDouble = true;
+                isDuplicate = true;
         for (int i = 0; i < mTabcontrol.Count; i++)
             if (mTabcontrolName[i] == parameterName)
-                isDouble = true;
+                isDuplicate = true;
         for (int i = 0; i < mMaskedTextbox.Count; i++)
             if (mMaskedTextboxName[i] == parameterName)
-                isDouble = true;
+                isDuplicate = true;
         for (int i = 0; i < mListbox.Count; i++)
             if (mListboxName[i] == parameterName)
-                isDouble = true;
+                isDuplicate = true;
         for (int i = 0; i < mOpenFileDialog.Count; i++)
             if (mOpenFileDialogName[i] == parameterName)
-                isDouble = true;
+                isDuplicate = true;
         for (int i = 0; i < mPanel.Count; i++)
             if (mPanelName[i] == parameterName)
-                isDouble = true;
+                isDuplicate = true;
 
-        if (!isDouble)
+        if (!isDuplicate)
             return;
 
         if (suffix==1)
@@ -225,7 +225,7 @@ class UserSettings
                 if (mTextboxId[j] == i)
                 {
                     // A multiline text is escaped so that its line breaks stay on one line.
-                    settingsList.Add(mTextboxName[j].ToString() + "=" + (mTextbox[j].Multiline ? Regex.Escape(mTextbox[j].Text) : mTextbox[j].Text));
+                    settingsList.Add(mTextboxName[j] + "=" + (mTextbox[j].Multiline ? Regex.Escape(mTextbox[j].Text) : mTextbox[j].Text));
                     break;
                 }
             }
@@ -236,7 +236,7 @@ class UserSettings
                 {
                     // bool.ToString writes "True" or "False". Load compares in lower case, so both
                     // forms match.
-                    settingsList.Add(mCheckboxName[j].ToString() + "=" + mCheckbox[j].Checked);
+                    settingsList.Add(mCheckboxName[j] + "=" + mCheckbox[j].Checked);
                     break;
                 }
             }
@@ -245,7 +245,7 @@ class UserSettings
             {
                 if (mComboboxId[j] == i)
                 {
-                    settingsList.Add(mComboboxName[j].ToString() + "=" + mCombobox[j].Text);
+                    settingsList.Add(mComboboxName[j] + "=" + mCombobox[j].Text);
                     break;
                 }
             }
@@ -254,7 +254,7 @@ class UserSettings
             {
                 if (mRadiobuttonId[j] == i)
                 {
-                    settingsList.Add(mRadiobuttonName[j].ToString() + "=" + mRadiobutton[j].Checked);
+                    settingsList.Add(mRadiobuttonName[j] + "=" + mRadiobutton[j].Checked);
                     break;
                 }
             }
@@ -263,7 +263,7 @@ class UserSettings
             {
                 if (mTabcontrolId[j] == i)
                 {
-                    settingsList.Add(mTabcontrolName[j].ToString() + "=" + mTabcontrol[j].SelectedIndex);
+                    settingsList.Add(mTabcontrolName[j] + "=" + mTabcontrol[j].SelectedIndex);
                     break;
                 }
             }
@@ -272,7 +272,7 @@ class UserSettings
             {
                 if (mMaskedTextboxId[j] == i)
                 {
-                    settingsList.Add(mMaskedTextboxName[j].ToString() + "=" + mMaskedTextbox[j].Text);
+                    settingsList.Add(mMaskedTextboxName[j] + "=" + mMaskedTextbox[j].Text);
                     break;
                 }
             }
@@ -281,7 +281,7 @@ class UserSettings
             {
                 if (mListboxId[j] == i)
                 {
-                    settingsList.Add(mListboxName[j].ToString() + "=" + mListbox[j].SelectedIndex);
+                    settingsList.Add(mListboxName[j] + "=" + mListbox[j].SelectedIndex);
                     break;
                 }
             }
@@ -290,7 +290,7 @@ class UserSettings
             {
                 if (mOpenFileDialogId[j] == i)
                 {
-                    settingsList.Add(mOpenFileDialogName[j].ToString() + "=" + mOpenFileDialog[j].InitialDirectory);
+                    settingsList.Add(mOpenFileDialogName[j] + "=" + mOpenFileDialog[j].InitialDirectory);
                     break;
                 }
             }
@@ -302,7 +302,7 @@ class UserSettings
                     // Visible reads false while a parent is hidden, so such a panel is not saved and
                     // keeps its own state.
                     if (mPanel[j].Parent == null || mPanel[j].Parent.Visible)
-                        settingsList.Add(mPanelName[j].ToString() + "=" + mPanel[j].Visible);
+                        settingsList.Add(mPanelName[j] + "=" + mPanel[j].Visible);
                     break;
                 }
             }

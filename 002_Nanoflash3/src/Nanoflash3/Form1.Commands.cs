@@ -49,8 +49,8 @@ namespace Nanoflash3
         private void GetAdminRights(bool ask = true) {
             if (ask) {
                 if (MessageBox.Show("Application can only communicate with bootloader via Ethernet when running in administrator mode. Restart application as administrator?", "NanoFlash 3", MessageBoxButtons.YesNo, MessageBoxIcon.Error) == DialogResult.Yes) {
-                    WindowsPrincipal pricipal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
-                    bool hasAdministrativeRight = pricipal.IsInRole(WindowsBuiltInRole.Administrator);
+                    WindowsPrincipal principal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
+                    bool hasAdministrativeRight = principal.IsInRole(WindowsBuiltInRole.Administrator);
                     if (!hasAdministrativeRight) {
                         string changeToAdmin = Assembly.GetExecutingAssembly().Location;
                         ProcessStartInfo startInfo = new ProcessStartInfo();
@@ -67,8 +67,8 @@ namespace Nanoflash3
                 }
             } else {
                 //assumed that we need admin when connection is changed
-                WindowsPrincipal pricipal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
-                bool hasAdministrativeRight = pricipal.IsInRole(WindowsBuiltInRole.Administrator);
+                WindowsPrincipal principal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
+                bool hasAdministrativeRight = principal.IsInRole(WindowsBuiltInRole.Administrator);
                 if (!hasAdministrativeRight) {
                     string changeToAdmin = Assembly.GetExecutingAssembly().Location;
                     ProcessStartInfo startInfo = new ProcessStartInfo();
@@ -97,8 +97,7 @@ namespace Nanoflash3
                 if (blConnectionType == "ETHERNET" && !IsAdministrator()) {
                     GetAdminRights();
                 }
-                bool initializeOk = false;
-                String mac2;
+                String macDigits;
                 string drive;
                 // An empty drive box defaults to drive X. Only the first character of the text is
                 // passed to InitUsbBootloader.
@@ -115,17 +114,17 @@ namespace Nanoflash3
                     // separators between them. For example "00:1A:2B:3C:4D:5E" becomes
                     // "001A2B3C4D5E". The text must be at least 17 characters long, and only
                     // LanbeniaException is caught below.
-                    mac2 = mac[0].ToString() + mac[1].ToString() + mac[3].ToString() + mac[4].ToString() + mac[6].ToString() + mac[7].ToString()
+                    macDigits = mac[0].ToString() + mac[1].ToString() + mac[3].ToString() + mac[4].ToString() + mac[6].ToString() + mac[7].ToString()
                         + mac[9].ToString() + mac[10].ToString() + mac[12].ToString() + mac[13].ToString() + mac[15].ToString() + mac[16].ToString();
                     // An underscore anywhere in the twelve digits rejects the address before it is
                     // parsed as hex.
-                    if (mac2.Contains("_")) {
+                    if (macDigits.Contains("_")) {
                         textBox1.Text += "Error: invalid MAC-Address!\r\n";
                         return false;
                     }
                     // StringToByteArray returns null on text it cannot convert, so a null result
                     // is treated as an invalid address.
-                    if (Lanbenia.Helper.StringToByteArray(mac2) == null) {
+                    if (Lanbenia.Helper.StringToByteArray(macDigits) == null) {
                         textBox1.Text += "Error: invalid MAC-Address!\r\n";
                         return false;
                     }
@@ -176,8 +175,7 @@ namespace Nanoflash3
                 // SetSettings reads nanoDll.nano. It must therefore run after nanoDll is created
                 // and the bus-specific Init call has been made.
                 SetSettings(bootloaderTransmitTimeoutMs, bootloaderReceiveTimeoutMs, maximalSendingAttemptsBootloader, maximalSendingAttemptsOdAccess, bootupMessageIsValid);
-                initializeOk = true;
-                return initializeOk;
+                return true;
             } catch (Lanbenia.LanbeniaException d) {
                 textBox1.Text += d.Message + "\r\n";
                 if (checkBoxShowErrorStack.Checked) {
@@ -197,41 +195,41 @@ namespace Nanoflash3
             // prefix comes before its name. Keys the configuration does not contain are simply not
             // touched.
             Lanbenia.ConfigurationTypes typesBootloader = new Lanbenia.ConfigurationTypes(nanoDll.nano.GetBootloaderConfiguration());
-            foreach (System.Collections.DictionaryEntry namespaceEntry in typesBootloader.GetTypes()) {
-                if (namespaceEntry.Key.ToString().EndsWith("bootloaderProtocolVersion")) {
+            foreach (System.Collections.DictionaryEntry parameterEntry in typesBootloader.GetTypes()) {
+                if (parameterEntry.Key.ToString().EndsWith("bootloaderProtocolVersion")) {
                     // Only the exact text "0x0200" selects protocol value 512. Any other version
                     // text, including an empty one, gives 256.
-                    nanoDll.nano.ChangeBootloaderParameter(namespaceEntry.Key.ToString(), version == "0x0200" ? 512.ToString() : 256.ToString()); //v2.00 = 512, v1.00 = 256
+                    nanoDll.nano.ChangeBootloaderParameter(parameterEntry.Key.ToString(), version == "0x0200" ? 512.ToString() : 256.ToString()); //v2.00 = 512, v1.00 = 256
                 }
-                if (namespaceEntry.Key.ToString().EndsWith("maximalSendingAttemptsBootloader")) {
+                if (parameterEntry.Key.ToString().EndsWith("maximalSendingAttemptsBootloader")) {
                     // A null argument falls back to the textbox value. textBox2 is also passed to
                     // InitCanBootloader.
-                    nanoDll.nano.ChangeBootloaderParameter(namespaceEntry.Key.ToString(), 
+                    nanoDll.nano.ChangeBootloaderParameter(parameterEntry.Key.ToString(), 
                         maximalSendingAttemptsBootloader == null ? textBox2.Text : maximalSendingAttemptsBootloader);
                 }
-                if (namespaceEntry.Key.ToString().EndsWith("Bootloader_Hardware_transmitTimeout")) {
-                    nanoDll.nano.ChangeBootloaderParameter(namespaceEntry.Key.ToString(), 
+                if (parameterEntry.Key.ToString().EndsWith("Bootloader_Hardware_transmitTimeout")) {
+                    nanoDll.nano.ChangeBootloaderParameter(parameterEntry.Key.ToString(), 
                         bootloaderTransmitTimeoutMs == null ? textBoxBLTXTimeout.Text : bootloaderTransmitTimeoutMs);
                 }
-                if (namespaceEntry.Key.ToString().EndsWith("Bootloader_Hardware_receiveTimeout"))
+                if (parameterEntry.Key.ToString().EndsWith("Bootloader_Hardware_receiveTimeout"))
                 {
-                    nanoDll.nano.ChangeBootloaderParameter(namespaceEntry.Key.ToString(), 
+                    nanoDll.nano.ChangeBootloaderParameter(parameterEntry.Key.ToString(), 
                         bootloaderReceiveTimeoutMs == null ? textBoxBLRXTimeout.Text : bootloaderReceiveTimeoutMs);
                 }
-                if (namespaceEntry.Key.ToString().EndsWith("bootupMessageDetection"))
+                if (parameterEntry.Key.ToString().EndsWith("bootupMessageDetection"))
                 {
                     // The value is written as lowercase "true" or "false".
-                    nanoDll.nano.ChangeBootloaderParameter(namespaceEntry.Key.ToString(), checkBoxBootupDetection.Checked ? "true" : "false");
+                    nanoDll.nano.ChangeBootloaderParameter(parameterEntry.Key.ToString(), checkBoxBootupDetection.Checked ? "true" : "false");
                 }
                 // For these last two parameters, null means the bootloader parameter is left
                 // unchanged. There is no textbox fallback here.
-                if (maximalSendingAttemptsOdAccess != null && namespaceEntry.Key.ToString().EndsWith("maximalSendingAttemptsOdAccess"))
+                if (maximalSendingAttemptsOdAccess != null && parameterEntry.Key.ToString().EndsWith("maximalSendingAttemptsOdAccess"))
                 {
-                    nanoDll.nano.ChangeBootloaderParameter(namespaceEntry.Key.ToString(), maximalSendingAttemptsOdAccess);
+                    nanoDll.nano.ChangeBootloaderParameter(parameterEntry.Key.ToString(), maximalSendingAttemptsOdAccess);
                 }
-                if (bootupMessageIsValid != null && namespaceEntry.Key.ToString().EndsWith("bootupMessageIsValid"))
+                if (bootupMessageIsValid != null && parameterEntry.Key.ToString().EndsWith("bootupMessageIsValid"))
                 {
-                    nanoDll.nano.ChangeBootloaderParameter(namespaceEntry.Key.ToString(), bootupMessageIsValid);
+                    nanoDll.nano.ChangeBootloaderParameter(parameterEntry.Key.ToString(), bootupMessageIsValid);
                 }
             }
         }
@@ -441,7 +439,7 @@ namespace Nanoflash3
         /// </summary>
         private void button2_Click(object sender, EventArgs e) {
             if (openFileDialogKeyFile.InitialDirectory == "") openFileDialogKeyFile.InitialDirectory = Directory.GetCurrentDirectory();
-            DialogResult result = openFileDialogKeyFile.ShowDialog();
+            openFileDialogKeyFile.ShowDialog();
             // The folder of the last chosen keyfile is remembered as the dialog's starting folder.
             if (openFileDialogKeyFile.FileName != "") openFileDialogKeyFile.InitialDirectory = Path.GetDirectoryName(openFileDialogKeyFile.FileName);
             textBoxKey.Text = openFileDialogKeyFile.FileName;
@@ -510,7 +508,7 @@ namespace Nanoflash3
         private void button7_Click(object sender, EventArgs e) {
             if (openFileDialogAnyKC.InitialDirectory == "") openFileDialogAnyKC.InitialDirectory = Directory.GetCurrentDirectory();
             openFileDialogAnyKC.Filter = "Binary Files (*.bin)|*.bin|All files|*.*";
-            DialogResult result = openFileDialogAnyKC.ShowDialog();
+            openFileDialogAnyKC.ShowDialog();
             if (openFileDialogAnyKC.FileName != "") openFileDialogAnyKC.InitialDirectory = Path.GetDirectoryName(openFileDialogAnyKC.FileName);
             textBoxSendAnyToKC.Text = openFileDialogAnyKC.FileName;
         }
@@ -652,15 +650,15 @@ namespace Nanoflash3
                 // Uses the same 17-character layout as the session MAC in InitializeDll. For
                 // example "00:1A:2B:3C:4D:5E" becomes "001A2B3C4D5E". The unmodified text is also
                 // kept and passed to the worker as "newMacPlain".
-                string mac = textBoxNewMac.Text[0].ToString() + textBoxNewMac.Text[1].ToString() + textBoxNewMac.Text[3].ToString() + textBoxNewMac.Text[4].ToString() +
+                string macDigits = textBoxNewMac.Text[0].ToString() + textBoxNewMac.Text[1].ToString() + textBoxNewMac.Text[3].ToString() + textBoxNewMac.Text[4].ToString() +
                 textBoxNewMac.Text[6].ToString() + textBoxNewMac.Text[7].ToString() + textBoxNewMac.Text[9].ToString() + textBoxNewMac.Text[10].ToString() +
                 textBoxNewMac.Text[12].ToString() + textBoxNewMac.Text[13].ToString() + textBoxNewMac.Text[15].ToString() + textBoxNewMac.Text[16].ToString();
                 string plainMac = textBoxNewMac.Text;
-                if (mac.Contains("_")) {
+                if (macDigits.Contains("_")) {
                     textBox1.Text += "Error: invalid new MAC-Address!\r\n";
                     return;
                 }
-                byte[] newMac = Lanbenia.Helper.StringToByteArray(mac);
+                byte[] newMac = Lanbenia.Helper.StringToByteArray(macDigits);
                 if (newMac == null) {
                     textBox1.Text += "Error: invalid new MAC-Address!\r\n";
                     return;

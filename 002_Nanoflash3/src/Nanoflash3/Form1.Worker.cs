@@ -90,7 +90,7 @@ namespace Nanoflash3
 						backgroundWorkerAnswerStr = nanoDll.nano.OdRead(Convert.ToUInt16(backgroundWorkerArguments["index"]), Convert.ToByte(backgroundWorkerArguments["subindex"]), true, true).ToString() + "\r\n";
 						break;
 					case "odWrite":
-						nanoDll.nano.OdWrite(Convert.ToUInt16(backgroundWorkerArguments["index"]), Convert.ToByte(backgroundWorkerArguments["subindex"]), Convert.ToInt64(backgroundWorkerArguments["value"]), (byte)0, true, true);
+						nanoDll.nano.OdWrite(Convert.ToUInt16(backgroundWorkerArguments["index"]), Convert.ToByte(backgroundWorkerArguments["subindex"]), Convert.ToInt64(backgroundWorkerArguments["value"]), 0, true, true);
 						break;
 					case "odReadString":
 						// This case shares the "odRead" argument key with the numeric read, so the
@@ -103,7 +103,7 @@ namespace Nanoflash3
 					// An unknown action returns before "success" is set, so the completed handler
 					// only prints this message.
 					default:
-						backgroundWorkerResult = "unknown action \"" + (string)e.Argument + "\"";
+						backgroundWorkerResult = "unknown action \"" + e.Argument + "\"";
 						return;
 				}
 				// Reached only when the chosen call returned without throwing.
@@ -277,19 +277,19 @@ namespace Nanoflash3
 			// not a hex digit is dropped, then digits are paired high nibble first.
 			if (asBinary && filename.EndsWith(".txt"))
 			{
-				byte[] help = new byte[fileContent.Length];
+				byte[] buffer = new byte[fileContent.Length];
 				int readIndex = 0;
 				for (int i = 0; i < fileContent.Length; i++)
 				{
 					if (fileContent[i] >= '0' && fileContent[i] <= '9')
-						help[readIndex++] = Convert.ToByte(fileContent[i] - '0');
+						buffer[readIndex++] = Convert.ToByte(fileContent[i] - '0');
 					if (fileContent[i] >= 'A' && fileContent[i] <= 'F')
-						help[readIndex++] = Convert.ToByte(fileContent[i] - 'A' + 10);
+						buffer[readIndex++] = Convert.ToByte(fileContent[i] - 'A' + 10);
 					if (fileContent[i] >= 'a' && fileContent[i] <= 'f')
-						help[readIndex++] = Convert.ToByte(fileContent[i] - 'a' + 10);
+						buffer[readIndex++] = Convert.ToByte(fileContent[i] - 'a' + 10);
 				}
 				fileContent = new byte[readIndex];
-				Array.Copy(help, 0, fileContent, 0, readIndex);
+				Array.Copy(buffer, 0, fileContent, 0, readIndex);
 
 				readIndex = 0;
 				// An odd count of hex digits cannot form whole bytes, so the file is rejected.
@@ -299,12 +299,12 @@ namespace Nanoflash3
 
 				for (int i = 0; i < fileContent.Length; i += 2)
 				{
-					// "0A ff" gives digits 0,A,F,F and then bytes 0x0A, 0xFF. The help buffer is
+					// "0A ff" gives digits 0,A,F,F and then bytes 0x0A, 0xFF. The buffer is
 					// reused because it is at least as long as the output.
-					help[readIndex++] = Convert.ToByte(fileContent[i] * 16 + fileContent[i + 1]);
+					buffer[readIndex++] = Convert.ToByte(fileContent[i] * 16 + fileContent[i + 1]);
 				}
 				fileContent = new byte[readIndex];
-				Array.Copy(help, 0, fileContent, 0, readIndex);
+				Array.Copy(buffer, 0, fileContent, 0, readIndex);
 			}
 			return fileContent;
 		}
