@@ -23,27 +23,27 @@ namespace Lanbenia
             }
 
 	        // An empty string gives one empty entry that fails the '=' check, so it throws.
-	        String[] strArr = parameterString.Split( new Char[] {','} );
+	        String[] entries = parameterString.Split( new Char[] {','} );
 
-	        for (int i=0; i<strArr.Length; i++)
+	        for (int i=0; i<entries.Length; i++)
 	        {
-		        String[] str2Arr = strArr[i].Split(new Char[] { '=' });
+		        String[] nameAndValue = entries[i].Split(new Char[] { '=' });
 		        // Exactly one '=' and one '#' per entry, so neither may appear in a name, type or
 		        // default.
-		        if (str2Arr.Length != 2)
+		        if (nameAndValue.Length != 2)
 		        {
-                    throw new LanbeniaException("invalid parameter string: " + strArr[i], LanbeniaException.ExceptionCause.Unspecified);
+                    throw new LanbeniaException("invalid parameter string: " + entries[i], LanbeniaException.ExceptionCause.Unspecified);
 		        }
-                String key = str2Arr[0];
-		        String value = str2Arr[1];
+                String key = nameAndValue[0];
+		        String value = nameAndValue[1];
 
-		        String[] str3Arr = value.Split( new Char[] {'#'} );
-		        if (str3Arr.Length != 2)
+		        String[] typeAndDefault = value.Split( new Char[] {'#'} );
+		        if (typeAndDefault.Length != 2)
 		        {
-                    throw new LanbeniaException("invalid parameter string: " + strArr[i], LanbeniaException.ExceptionCause.Unspecified);
+                    throw new LanbeniaException("invalid parameter string: " + entries[i], LanbeniaException.ExceptionCause.Unspecified);
 		        }
-		        String type = str3Arr[0];
-		        String defaultValue = str3Arr[1];
+		        String type = typeAndDefault[0];
+		        String defaultValue = typeAndDefault[1];
 
                 // Hashtable.Add throws on a duplicate name.
                 types.Add(key, type);

@@ -277,14 +277,14 @@ namespace Lanbenia
             throw new LanbeniaException("function is not not implemented", LanbeniaException.ExceptionCause.NotImplemented);
         }
 
-        public override void Keychange(ushort subCmd, List<byte> keyDataX)
+        public override void Keychange(ushort subCmd, List<byte> keyDataList)
         {
             Log("starting keychange process...", Logger.DEBUG);
 
             bool isMixed = false;
             byte[] highPart = null;
 
-            byte[] keyData = keyDataX.ToArray();
+            byte[] keyData = keyDataList.ToArray();
 
             // Sub-command 5 is split into two key changes: first sub-command 3 with the lower half
             // of the key, then sub-command 4 with the upper half.

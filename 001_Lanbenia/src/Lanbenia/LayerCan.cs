@@ -407,9 +407,9 @@ namespace Lanbenia
 			if(data.Count < 4) throw new LanbeniaException("data length is " + data.Count + " but must be 4 or more", LanbeniaException.ExceptionCause.Unspecified);
 			// The first four bytes are the identifier, most significant byte first, matching the
 			// way AddData writes it.
-			UInt32 data32 = Convert.ToUInt32((data[0] << 24) |(data[1] << 16) | (data[2] << 8) | data[3]);
-			stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_IDENTIFIER, data32.ToString());
-			Log("identifier= 0x" + data32.ToString("X"), Logger.LAYER);
+			UInt32 identifier = Convert.ToUInt32((data[0] << 24) |(data[1] << 16) | (data[2] << 8) | data[3]);
+			stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_IDENTIFIER, identifier.ToString());
+			Log("identifier= 0x" + identifier.ToString("X"), Logger.LAYER);
 			// The message type is reset on every reply, so a boot-up flag from an earlier frame
 			// does not persist.
 			stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_MESSAGE_TYPE, MESSAGETYPE_UNSPECIFIED);
@@ -417,7 +417,7 @@ namespace Lanbenia
 			// A boot-up notice arrives on 0x700 plus the node id. It is accepted at any length of
 			// 4 or more bytes, and no further fields are read from it. The subtraction is
 			// unsigned, so an identifier below the node id wraps around and cannot equal 0x700.
-			if(data32 - Convert.ToUInt32(stackAttributes[LayerId].Get(LayerAttributes.typeConfig, CONFIG_NODE_ID)) == 0x700)
+			if(identifier - Convert.ToUInt32(stackAttributes[LayerId].Get(LayerAttributes.typeConfig, CONFIG_NODE_ID)) == 0x700)
 			{
 				Log("Bootup message detected", Logger.LAYER);
 				stackAttributes[LayerId].Set(LayerAttributes.typeInfo, INFO_MESSAGE_TYPE, MESSAGETYPE_BOOTUP);

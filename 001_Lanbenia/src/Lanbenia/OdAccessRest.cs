@@ -262,13 +262,13 @@ namespace Lanbenia
       // use a stopwatch but stop counting once we have data to read the remainig data of the package.
       // the intention is that we always wait for the full packege to get here a copy from the send-buffer,
       // hoping that there is no strange hardware that is sending each byte of the packet one by one.
-      System.Diagnostics.Stopwatch mySW = new System.Diagnostics.Stopwatch();
-      mySW.Start();
+      System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
+      stopwatch.Start();
 
       // Busy-waits until at least 5 bytes arrive; receiveTimeout in milliseconds bounds the wait.
       while (socket.Available < 5)
       {
-        if (IsThreadInterrupted() || (mySW.ElapsedMilliseconds >= receiveTimeout))
+        if (IsThreadInterrupted() || (stopwatch.ElapsedMilliseconds >= receiveTimeout))
         {
           Log("socket.available=" + socket.Available, Logger.DEBUG);
           throw new LanbeniaException("nothing received", LanbeniaException.ExceptionCause.Unspecified);
