@@ -3,7 +3,6 @@ namespace Lanbenia
     using System;
     using System.Collections.Generic;
     using System.Globalization;
-    using System.Linq;
     using System.Text;
     using System.Text.RegularExpressions;
     using System.Threading;
