@@ -31,6 +31,7 @@ namespace Controller
         readonly Thread watcher;
         volatile bool closed;
         byte[] firmwareSeen, nanoJSeen;
+        DateTime firmwareTime, nanoJTime;
         public byte[] Firmware;
         public string Serial = "SN0000001";
 
@@ -99,13 +100,25 @@ namespace Controller
             catch (IOException) { return null; }
         }
 
+        /// <summary>The file's bytes (null when it is gone) once its last write time is no longer
+        /// <paramref name="time"/>, else <paramref name="unchanged"/>. Looking at the time opens nothing, so the
+        /// watcher stays off the file while the program writes it: Mono refuses a write to a file that the same
+        /// process holds open, as it does when the tests run this drive inside the program.</summary>
+        static byte[] ReadIfChanged(string path, ref DateTime time, byte[] unchanged)
+        {
+            DateTime written = File.GetLastWriteTimeUtc(path);
+            if (written == time) return unchanged;
+            try { byte[] bytes = File.Exists(path) ? File.ReadAllBytes(path) : null; time = written; return bytes; }
+            catch (IOException) { return unchanged; }
+        }
+
         /// <summary>Looks at FIRMWARE.BIN and VMMCODE.USR every 100 ms and acts on what changed.</summary>
         void Watch()
         {
             while (!closed)
             {
                 Thread.Sleep(100);
-                byte[] written = ReadIfThere(Path.Combine(drive, "FIRMWARE.BIN"));
+                byte[] written = ReadIfChanged(Path.Combine(drive, "FIRMWARE.BIN"), ref firmwareTime, firmwareSeen);
                 if (written != null && !written.SequenceEqual(firmwareSeen))
                 {
                     Thread.Sleep(100); // let the copy finish
@@ -113,7 +126,7 @@ namespace Controller
                     firmwareSeen = written;
                     Received(written);
                 }
-                byte[] nanoJ = ReadIfThere(Path.Combine(drive, "VMMCODE.USR"));
+                byte[] nanoJ = ReadIfChanged(Path.Combine(drive, "VMMCODE.USR"), ref nanoJTime, nanoJSeen);
                 if (nanoJ == null ? nanoJSeen != null : nanoJSeen == null || !nanoJ.SequenceEqual(nanoJSeen))
                 {
                     nanoJSeen = nanoJ;
