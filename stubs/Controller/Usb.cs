@@ -108,8 +108,10 @@ namespace Controller
         {
             DateTime written = File.GetLastWriteTimeUtc(path);
             if (written == time) return unchanged;
-            try { byte[] bytes = File.Exists(path) ? File.ReadAllBytes(path) : null; time = written; return bytes; }
-            catch (IOException) { return unchanged; }
+            byte[] bytes = ReadIfThere(path);
+            if (bytes == null && File.Exists(path)) return unchanged; // refused: read again next round
+            time = written;
+            return bytes;
         }
 
         /// <summary>Looks at FIRMWARE.BIN and VMMCODE.USR every 100 ms and acts on what changed.</summary>
